@@ -1,0 +1,15 @@
+using TELTATRO.VideoProducerContext.Core.Domain.MediaItems.Model;
+
+namespace TELTATRO.VideoProducerContext.Core.Domain.Presentations.Model;
+
+public sealed record ProjectFilesContext(
+    string Folder,
+    IReadOnlyList<ProjectFileProblem> Problems,
+    IReadOnlyList<MediaItem> Media,
+    string MediaFolder)
+{
+    /// <summary>
+    /// Defaults to empty, so callers that omit RecordKeys still get a list.
+    /// </summary>
+    public IReadOnlyList<PlanFileRecordKeys> RecordKeys { get; init; } = [];
+}

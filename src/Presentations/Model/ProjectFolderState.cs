@@ -1,0 +1,15 @@
+namespace TELTATRO.VideoProducerContext.Core.Domain.Presentations.Model;
+
+public sealed record ProjectFolderState(
+    string Path,
+    ProjectFolderStatus Status,
+    string? Reason,
+    Guid? PresentationID,
+    string? FolderName,
+    IReadOnlyList<ProjectFileProblem> Problems)
+{
+    /// <summary>
+    /// Outside the constructor, so it stays false unless set in an initializer.
+    /// </summary>
+    public bool HasMergeConflict { get; init; }
+}
