@@ -1,4 +1,5 @@
 using TELTATRO.VideoProducerContext.Core.Domain.MediaItems.Model;
+using TELTATRO.VideoProducerContext.Core.Domain.Presentations.Model;
 
 namespace TELTATRO.VideoProducerContext.Core.Domain.MediaItems.Logic;
 

@@ -221,7 +221,7 @@ public static class TakeReviewParser
             return (null, where + ": atSeconds must be a number or null");
         }
 
-        if (kind == ReviewSubjectKind.Picture && atSeconds is not null)
+        if (kind == ReviewSubjectKind.StartFrame && atSeconds is not null)
         {
             return (null, where + ": a still picture has no time");
         }

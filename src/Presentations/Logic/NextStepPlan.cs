@@ -40,8 +40,8 @@ public static class NextStepPlan
         // The storyboard's tasks, leaving out drawings to find and locations to link (LinkDrawnShots gathers
         // those) and tasks that wait for their source shot.
         List<NextStep> storyboardWork = StoryboardNextActions.Of(storyboard, mediaRows)
-            .Where(static action =>
-                action.Requirement.Kind is not KeyframeRequirementKind.DrawingToFind
+            .Where(action =>
+                action.Requirement.Kind is not KeyframeRequirementKind.CharacterLinked
                     and not KeyframeRequirementKind.LocationLinked
                 && !WaitsForItsSource(storyboard, action))
             .Select(action => RequirementStep(storyboard, action))
@@ -94,7 +94,7 @@ public static class NextStepPlan
             .OrderBy(static card => card.Sequence)
             .Where(card => cardsStillBeingLinked?.Contains(card._id) == true ||
                 KeyframeRequirements.Of(storyboard, card).Requirements.Any(static requirement =>
-                    !requirement.IsMet && requirement.Kind is KeyframeRequirementKind.DrawingToFind
+                    !requirement.IsMet && requirement.Kind is KeyframeRequirementKind.CharacterLinked
                         or KeyframeRequirementKind.LocationLinked))
             .Select(static card => card._id)
             .ToList();

@@ -20,6 +20,7 @@ public static class VideoPlannerWorksheet
     public const string Title = "# Video Planner worksheet";
     public const string ImagesHeading = "## Images";
     public const string NotesHeading = "## Notes and open questions";
+    public const string ImportingHeading = "Importing a worksheet";
     /// <summary>The folder under the project the worksheet's own pictures sit in.</summary>
     public const string MediaSubfolder = "worksheet";
     /// <summary>The folder saved copies of the page are written into.</summary>

@@ -1,5 +1,6 @@
 using System.Text;
 using TELTATRO.VideoProducerContext.Core.Domain.Presentations.Model;
+using TELTATRO.VideoProducerContext.Core.Domain.Storyboards.Model;
 
 namespace TELTATRO.VideoProducerContext.Core.Domain.Presentations.Logic;
 

@@ -17,8 +17,8 @@ public sealed class PictureStampingStoryboardCommands(
 {
     public async Task<Storyboard> Save(Storyboard storyboard, CancellationToken token = default)
     {
-        // The text is refused before any stored read, so an over-long prompt costs no storage
-        // round trip.
+        // A level that needs a budget it lacks is refused before any stored read, so a refusal
+        // costs no storage round trip.
         var refusal = CreditBudgets.Refusal(storyboard.BasePrompt);
         if (refusal is not null) throw new ArgumentException(refusal);
 
@@ -33,9 +33,6 @@ public sealed class PictureStampingStoryboardCommands(
     }
     public async Task<Keyframe> SaveKeyframe(Keyframe keyframe, CancellationToken token = default)
     {
-        var constraint = CreditBudgets.Refusal(keyframe.VisualGoal);
-        if (constraint is not null) throw new ArgumentException(constraint);
-
         // Reads the whole parent storyboard; kept is null if it is missing or no longer holds this
         // card.
         var kept = PictureStamps.NeedsStored(PictureStamps.Of(keyframe))

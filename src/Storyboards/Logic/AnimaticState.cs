@@ -37,6 +37,9 @@ public sealed record AnimaticState
     /// What changed. Empty unless Status is OutOfDate.
     public IReadOnlyList<Change> Changes { get; init; }
 
+    /// Whether there is anything to say: an approval, or a recorded build.
+    public bool HasAny => Status != Standing.NotApproved || BuiltVersion is not null;
+
     /// Reads the storyboard's standing fresh, updates nothing and produces
     /// nothing but this.
     public static AnimaticState For (Storyboard storyboard)

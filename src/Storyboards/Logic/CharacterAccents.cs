@@ -28,7 +28,7 @@ public static class CharacterAccents
 		// sentence.
 		return accent.Placement switch
 		{
-			CharacterAccentPlacement.Behind =>
+			AccentPlacement.BehindFigure =>
 				$"{character}'s accent: a soft {hex} shape behind them; nothing they wear is that colour.",
 
 			_ when accent.Clothing.Trim() is { Length: > 0 } clothing =>

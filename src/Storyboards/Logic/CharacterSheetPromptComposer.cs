@@ -104,6 +104,12 @@ public static partial class CharacterSheetPromptComposer
 	}
 
 	/// <summary>
+	/// Whether the storyboard has a style: written, or a style reference image picked.
+	/// </summary>
+	public static bool IsStyled(BasePrompt basePrompt)
+		=> ! string.IsNullOrWhiteSpace(basePrompt.Style) || basePrompt.StyleReferenceMediaItemID is not null;
+
+	/// <summary>
 	/// The style, and that the attached image is the style to match.
 	/// </summary>
 	private static string StyleParagraph(BasePrompt basePrompt, bool styled, bool isOutfit, bool hasAttachment)

@@ -1,5 +1,5 @@
-using B3.Data.Core;
-using B3.FilesContext.Core.Files;
+using TELTATRO.Data.Core;
+using TELTATRO.FilesContext.Core.Files;
 using TELTATRO.VideoProducerContext.Core.Domain.MediaItems.Model;
 using TELTATRO.VideoProducerContext.Core.Domain.Storyboards.Model;
 using TELTATRO.VideoProducerContext.Core.Media;

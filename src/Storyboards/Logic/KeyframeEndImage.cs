@@ -16,5 +16,5 @@ public static class KeyframeEndImage
 	/// and no next keyframe, the result is null.
 	/// </summary>
 	public static Guid? Of(Storyboard storyboard, Keyframe keyframe) =>
-		keyframe.EndImageMediaItemID ?? KeyframeNeighbours.Of(storyboard, keyframe).Next?.ImageMediaItemID;
+		keyframe.EndImageMediaItemID ?? KeyframeNeighbours.Of(storyboard, keyframe).After?.ImageMediaItemID;
 }

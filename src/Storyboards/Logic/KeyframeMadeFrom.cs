@@ -42,6 +42,10 @@ public static class KeyframeMadeFrom
         return ReferenceImageFiles.OnDisk(rows, id) == null;
     }
 
+    /// <summary>Whether the shot is made from another shot or a project image.</summary>
+    public static bool HasLink(Keyframe keyframe) =>
+        keyframe.MadeFromKeyframeID is not null || keyframe.MadeFromMediaItemID is not null;
+
     public static void KeepChange(Keyframe keyframe, string change)
     {
         keyframe.ChangeFromSource = change.Trim();

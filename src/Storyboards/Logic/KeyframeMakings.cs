@@ -26,12 +26,10 @@ public static class KeyframeMakings
         keyframe.Making ?? DefaultFor(keyframe.Source);
 
     /// <summary>
-    /// Reference, storyboard image and other sources count as supplied files. Anything else, null
-    /// included, counts as generated.
+    /// Null and AI generation count as generated. Every other source counts as a supplied file.
     /// </summary>
     public static KeyframeMaking DefaultFor(KeyframeSource? source) =>
-        source is KeyframeSource.Reference or KeyframeSource.StoryboardImage
-            or KeyframeSource.Other
-            ? KeyframeMaking.SuppliedFile
-            : KeyframeMaking.Generated;
+        source is null or KeyframeSource.AIGeneration
+            ? KeyframeMaking.Generated
+            : KeyframeMaking.SuppliedFile;
 }

@@ -53,6 +53,19 @@ public static partial class KeyframeShotText
     }
 
     /// <summary>
+    /// Whether the card sets any field that Fields writes; a story line only counts when the card
+    /// sets its own.
+    /// </summary>
+    public static bool HasAny(Keyframe keyframe) =>
+        new[] { keyframe.Title ?? "", keyframe.ShotType, keyframe.Angle, keyframe.SourceReference, keyframe.CueIn,
+                keyframe.CueOut, keyframe.Why, keyframe.Narration, keyframe.Overlay }
+            .Any(value => OneLine(value).Length > 0)
+        || keyframe.Source is not null
+        || keyframe.Status != KeyframeStatus.Unset
+        || keyframe.StoryLine is { } line && line != StoryLine.None
+        || ShotCaptions.Lines(keyframe).Count > 0;
+
+    /// <summary>
     /// The source and its reference on one line, the reference inside the same brackets, or
     /// the empty text when neither is set.
     /// </summary>

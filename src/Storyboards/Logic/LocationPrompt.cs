@@ -81,12 +81,12 @@ public static partial class LocationPrompt
         var name = location.Name.Trim();
         var change = view.Prompt.Trim();
         var look = KeyframeLook.OfView(storyboard.BasePrompt, location, view);
-        // Where the effective value comes from the base prompt, the variation is pointed at the
-        // attached main image instead of repeating the base prompt's text.
-        var lighting = look.Lighting.Source == LookSource.BasePrompt
+        // Where the effective value comes from the base prompt, or is blank everywhere, the variation
+        // is pointed at the attached main image instead of repeating the base prompt's text.
+        var lighting = look.Lighting.Source is LookSource.BasePrompt or LookSource.None
             ? "Match the lighting of the main image."
             : "Lit as: " + Sentence(look.Lighting.Text);
-        var mood = look.Mood.Source == LookSource.BasePrompt
+        var mood = look.Mood.Source is LookSource.BasePrompt or LookSource.None
             ? "Match the mood of the main image."
             : "Mood: " + Sentence(look.Mood.Text);
 

@@ -1,4 +1,5 @@
 using TELTATRO.VideoProducerContext.Core.Domain.Storyboards.Model;
+using TELTATRO.VideoProducerContext.Core.ValueObjects;
 
 namespace TELTATRO.VideoProducerContext.Core.Domain.Storyboards.Logic;
 
@@ -44,7 +45,7 @@ public static class MediaUses
         // collapse to one number, sorted ascending for the line.
         var keyframeNumbers = storyboard.Keyframes
             .Where(card => card.ImageMediaItemID == mediaID || card.MadeFromMediaItemID == mediaID)
-            .Select(card => KeyframeNeighbours.PositionOf(storyboard, card).Position)
+            .Select(card => KeyframeNeighbours.PositionOf(storyboard, card).Number)
             .Distinct()
             .OrderBy(number => number)
             .ToList();

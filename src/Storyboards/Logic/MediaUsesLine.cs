@@ -1,4 +1,5 @@
 using TELTATRO.VideoProducerContext.Core.Domain.Storyboards.Model;
+using TELTATRO.VideoProducerContext.Core.ValueObjects;
 
 namespace TELTATRO.VideoProducerContext.Core.Domain.Storyboards.Logic;
 

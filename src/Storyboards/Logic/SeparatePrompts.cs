@@ -111,7 +111,7 @@ public static class SeparatePrompts
     var heading = string.Join(", ", new[] { name, variant?.Outfit.Trim() ?? "" }.Where(part => part.Length > 0));
     var attachments = new System.Collections.Generic.List<PromptAttachment>
     {
-      PromptAttachment.For(PromptAttachmentKind.CharacterSheet, sheet._id, heading,
+      PromptAttachment.For(PromptAttachmentKind.Character, sheet._id, heading,
         variant?.MediaItemID ?? sheet.ReferenceMediaItemID, rows)
     };
 

@@ -24,7 +24,7 @@ public static class ShotSections
     /// file is being made only the file and the story are
     /// shown; otherwise the pictures, story and video.</summary>
     public static IReadOnlyList<ShotSectionState> Of(KeyframeReadiness readiness) =>
-        readiness.Making != MakeMode.None
+        readiness.Making != KeyframeMaking.Generated
             ? [State(readiness, ShotSection.File),
                State(readiness, ShotSection.Story)]
             : [State(readiness, ShotSection.WhoAndWhere),

@@ -1,6 +1,5 @@
 using System.Linq;
 using System.Text;
-using TELTATRO.VideoProducerContext.Core.Domain.Messages.Logic;
 using TELTATRO.VideoProducerContext.Core.Domain.Storyboards.Model;
 
 namespace TELTATRO.VideoProducerContext.Core.Domain.Storyboards.Logic;
@@ -189,8 +188,8 @@ public static class StoryboardContextText
             if (!string.IsNullOrWhiteSpace(prop.Description)) lines.Add(prop.Description.Trim());
             PromptLines.Add(lines, "Look", prop.Look);
             PromptLines.Add(lines, "Size", prop.Size);
-            // The default rule is left out, so only black-and-white props get a colour rule line.
-            if (prop.ColourRule != PropColourRule.AlwaysColour) lines.Add("Colour rule: " + ColourRuleName(prop.ColourRule));
+            // The default rule, following the storyboard, is left out.
+            if (prop.ColourRule != PropColourRule.FollowStoryboard) lines.Add("Colour rule: " + ColourRuleName(prop.ColourRule));
             PromptLines.Add(lines, "Never", prop.Never);
             lines.AddRange(prop.States
                 .Where(state => state._id != System.Guid.Empty || !string.IsNullOrWhiteSpace(state.Name))
@@ -202,7 +201,8 @@ public static class StoryboardContextText
     private static string ColourRuleName(PropColourRule rule) => rule switch
     {
         PropColourRule.AlwaysColour => "always colour",
-        _ => "black and white",
+        PropColourRule.BlackAndWhite => "black and white",
+        _ => rule.ToString(),
     };
 
     private static string LocationLines(Storyboard storyboard)

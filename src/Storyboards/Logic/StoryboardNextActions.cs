@@ -37,7 +37,7 @@ public static class StoryboardNextActions
     private static int KindRank(KeyframeRequirementKind kind) => kind switch
     {
         KeyframeRequirementKind.CharacterReferenceImage => 0,
-        KeyframeRequirementKind.FirstFrameImage or KeyframeRequirementKind.LastFrameImage => 1,
+        KeyframeRequirementKind.StartImage => 1,
         _ => 2 + (int)kind
     };
 }

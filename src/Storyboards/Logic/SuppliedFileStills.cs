@@ -53,6 +53,12 @@ namespace TELTATRO.VideoProducerContext.Core.Domain.Storyboards.Logic
                 .ToList();
         }
 
+        /// <summary>A supplied-file card whose still sits in the image slot while the asset slot is empty.</summary>
+        private static bool IsCandidate(Keyframe card)
+            => KeyframeMakings.Of(card) == KeyframeMaking.SuppliedFile
+                && card.ImageMediaItemID is not null
+                && card.AssetMediaItemID is null;
+
         private static IEnumerable<TakeChange> Retargeted(Guid cardID, IReadOnlyList<MediaItem> rows)
         {
             var from = new TakeTarget(TakeTargetKind.StartImage, cardID);

@@ -19,7 +19,7 @@ public static class TakeFileNames
     public const string ShotsFolder      = "generated/shots";
 
     public static string Folder(TakeTargetKind kind) =>
-        kind is TakeTargetKind.Keyframe or TakeTargetKind.Clip
+        kind is TakeTargetKind.StartImage or TakeTargetKind.Clip
             ? ShotsFolder
             : ReferencesFolder;
 

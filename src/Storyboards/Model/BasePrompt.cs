@@ -32,6 +32,12 @@ public class BasePrompt
     public string Lighting { get; set; } = "";
     [PlanFileMeaning("the mood")]
     public string Mood { get; set; } = "";
+    [PlanFileMeaning("the captions' font size")]
+    public string CaptionFontSize { get; set; } = "";
+    [PlanFileMeaning("the captions' font style")]
+    public string CaptionFontStyle { get; set; } = "";
+    [PlanFileMeaning("how the captions look")]
+    public string CaptionStyle { get; set; } = "";
     [PlanFileMeaning("what every image avoids")]
     public string Negative { get; set; } = "";
     [PlanFileMeaning("the default camera")]

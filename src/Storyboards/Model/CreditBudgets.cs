@@ -9,9 +9,9 @@ public static class CreditBudgets
     public const string AnswerNoBudget = "no budget";
 
     /// <summary>
-    /// Relies on the enum's order: Hands_off and every level declared after it need a budget.
+    /// Relies on the enum's order: ShotAutopilot and every level declared after it need a budget.
     /// </summary>
-    public static bool LevelNeedsBudget(AutomationLevel level) => level >= AutomationLevel.Hands_off;
+    public static bool LevelNeedsBudget(AutomationLevel level) => level >= AutomationLevel.ShotAutopilot;
 
     // What to say for a change that cannot be done, or null when it is allowed:
     // a level that needs a budget cannot be chosen without one.

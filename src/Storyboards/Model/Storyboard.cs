@@ -35,6 +35,10 @@ public class Storyboard : AuditedEntity
     [PlanFileMeaning("the story labels over groups of cards")]
     public List<Scene> Scenes { get; set; } = new ();
 
+    /// The prompt and production notes for each scene's clip.
+    [PlanFileMeaning("the prompt and production notes for each scene's clip")]
+    public List<ClipPrompt> ClipPrompts { get; set; } = new ();
+
     /// <summary>
     /// The cards. AnimaticState orders them by Sequence and matches them by _id against the shots
     /// saved at approval.
