@@ -37,7 +37,7 @@ public static class NextStepPlan
             .Where(static entry => entry.index >= 6)
             .Select(static entry => GuideStep(entry.step));
 
-        // The storyboard's tasks, leaving out drawings to find and locations to link (LinkDrawnShots gathers
+        // The storyboard's tasks, leaving out characters and locations to link (LinkDrawnShots gathers
         // those) and tasks that wait for their source shot.
         List<NextStep> storyboardWork = StoryboardNextActions.Of(storyboard, mediaRows)
             .Where(action =>
@@ -83,7 +83,7 @@ public static class NextStepPlan
 
     /// <summary>
     ///     One step gathering, in storyboard order, every card that is still being linked
-    ///     (<paramref name="cardsStillBeingLinked"/>) or has an unmet drawing-to-find or location-linked requirement.
+    ///     (<paramref name="cardsStillBeingLinked"/>) or has an unmet character-linked or location-linked requirement.
     ///     Nothing when there is no such card.
     /// </summary>
     private static IEnumerable<NextStep> LinkDrawnShots(Storyboard storyboard, IReadOnlySet<Guid>? cardsStillBeingLinked)
