@@ -243,6 +243,28 @@ public class StoryboardPromptTests
     }
 
     [Fact]
+    public void A_clip_request_waits_for_missing_frames_names_reserved_rounds_and_upgrades_a_draft()
+    {
+        var send = new ClipPromptSend("Mira walks", PromptRecords.Shot(board.First), new TakeTarget(TakeTargetKind.Clip, board.First._id),
+            "clip", 1, null!, null!, [], 5, "", ClipQuality.Draft, true, "16:9", null);
+        var missing = WeissClipRequestText.Of(send with { MissingFrames = [new MissingFrame("Start", "1a.png")] });
+        Assert.Contains("- Start image: the shot's chosen file `1a.png` is missing.", missing);
+        Assert.EndsWith("Do not make this clip yet. The shot's start image `1a.png` is missing from the media folder. Generate nothing, change nothing, and reply naming the missing file.", missing);
+
+        var rounds = WeissClipRequestText.Of(send with
+        {
+            AutomaticMaxDrafts = 2, TakesPerDraft = 3,
+            FurtherDrafts = [new ReservedTake(2, "b"), new ReservedTake(3, "c"), new ReservedTake(4, "d")],
+        });
+        Assert.Contains("round 1, take 2: take number 2, `b`; round 1, take 3: take number 3, `c`; round 2, take 1: take number 4, `d`.", rounds);
+        Assert.DoesNotContain(WeissClipRequestText.DraftApprovalStep, rounds);
+
+        var upgrade = WeissClipRequestText.Of(send with { Upgrade = new DraftUpgrade("task-9", false) });
+        Assert.Contains("re-render task `task-9` at full resolution", upgrade);
+        Assert.Contains("`isDraft=false`", upgrade);
+    }
+
+    [Fact]
     public void Context_text_lists_the_storyboard_and_leaves_the_default_prop_rule_out()
     {
         board.First.Narration = "She arrives.";

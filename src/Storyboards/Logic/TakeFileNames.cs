@@ -181,7 +181,7 @@ public static class TakeFileNames
                 return name.Length > 0 ? $"{PropStem(owner)}-{name}" : $"{PropStem(owner)}-state-{ShortID(state._id)}";
             }
 
-            // Keyframe, Clip and any other kind are looked up among keyframes. The "-start" and
+            // StartImage, Clip and any other kind are looked up among keyframes. The "-start" and
             // "-clip" suffixes keep a shot's still and its clip apart, because both land in
             // ShotsFolder.
             default:
