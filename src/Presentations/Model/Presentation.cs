@@ -35,19 +35,3 @@ public class PresentationStep
 }
 
 public enum PresentationStatus { Draft, InProgress, Ready, Presented, Archived }
-
-public enum ProjectFileProblemKind
-{
-    Unreadable, MergeConflict, ValueIgnored, UnknownKey, FileNameMismatch, NotARecordFile, DuplicateID, MissingID, DeadLink,
-}
-
-/// <summary>A repair offered for a plan-file problem; the host fills it.</summary>
-public sealed record ProjectFileRepair;
-
-/// <summary>How a project folder stood when read; the host sets it.</summary>
-public enum ProjectFolderStatus { }
-
-/// <summary>One plan file's keys as the app writes them; Example is "" or ends in "\n".</summary>
-public sealed record PlanFileRecordKeys(string Heading, IReadOnlyList<PlanFileKey> Keys, string Example);
-
-public sealed record PlanFileKey(string Name, string Type, string Meaning, bool SetByApp);

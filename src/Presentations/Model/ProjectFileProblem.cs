@@ -14,3 +14,11 @@ public sealed record ProjectFileProblem(
     // The file in Windows form, for display only.
     public string FileForPeople => File.Replace('/', '\\');
 }
+
+public enum ProjectFileProblemKind
+{
+    Unreadable, MergeConflict, ValueIgnored, UnknownKey, FileNameMismatch, NotARecordFile, DuplicateID, MissingID, DeadLink,
+}
+
+/// <summary>A repair offered for a plan-file problem; the host fills it.</summary>
+public sealed record ProjectFileRepair;

@@ -13,3 +13,8 @@ public sealed record ProjectFilesContext(
     /// </summary>
     public IReadOnlyList<PlanFileRecordKeys> RecordKeys { get; init; } = [];
 }
+
+/// <summary>One plan file's keys as the app writes them; Example is "" or ends in "\n".</summary>
+public sealed record PlanFileRecordKeys(string Heading, IReadOnlyList<PlanFileKey> Keys, string Example);
+
+public sealed record PlanFileKey(string Name, string Type, string Meaning, bool SetByApp);

@@ -13,3 +13,6 @@ public sealed record ProjectFolderState(
     /// </summary>
     public bool HasMergeConflict { get; init; }
 }
+
+/// <summary>How a project folder stood when read; the host sets it.</summary>
+public enum ProjectFolderStatus { }

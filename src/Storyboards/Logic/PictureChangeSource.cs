@@ -7,3 +7,11 @@ public sealed record PictureChangeSource(string Author, string Chat = null, stri
 	/// <summary>The source used for changes made on the screen.</summary>
 	public static PictureChangeSource Screen { get; } = new(Author: "Dana");
 }
+
+/// <summary>Who made a picture-field save.</summary>
+public interface IPictureChangeSource
+{
+    string Author { get; }
+    string? Chat { get; }
+    string? Turn { get; }
+}

@@ -31,11 +31,3 @@ public enum ShotSection { WhoAndWhere, StartImage, Story, Clip, File }
 public enum StartImagePromptKind { Text, StartFromFrame, MakeSourceFirst, SourceGone, NeedsChange }
 
 public enum StoryboardWorkTab { Storyboard, Story, Script, Characters, Props, Locations, BasePrompt }
-
-/// <summary>Who made a picture-field save.</summary>
-public interface IPictureChangeSource
-{
-    string Author { get; }
-    string? Chat { get; }
-    string? Turn { get; }
-}
