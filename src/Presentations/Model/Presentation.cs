@@ -1,4 +1,3 @@
-using System.Text.Json.Serialization;
 using TELTATRO.VideoProducerContext.Core.Domain.Shared.Model;
 
 namespace TELTATRO.VideoProducerContext.Core.Domain.Presentations.Model;
