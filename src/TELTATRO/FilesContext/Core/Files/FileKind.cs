@@ -24,4 +24,4 @@ public static class FileKindByExtension
 }
 
 /// <summary>One file found in a folder, handed to an overlay.</summary>
-public sealed record FileEntry(string RelativePath);
+public sealed record FileEntry;

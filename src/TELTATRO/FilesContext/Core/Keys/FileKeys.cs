@@ -10,6 +10,6 @@ public static class FileKeys
     public static string Folder(string bin)
     {
         var colon = bin.IndexOf(':');
-        return colon < 0 ? RelativePath.Normalize(bin) : RelativePath.Join(bin[..colon], bin[(colon + 1)..]);
+        return RelativePath.Join(bin[..colon], bin[(colon + 1)..]);
     }
 }
