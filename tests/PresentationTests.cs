@@ -26,10 +26,11 @@ public class PresentationTests
     {
         Done(0, 1, 2, 3, 4, 5, 7, 8, 9, 10);
         NextStepMarks.SetAside(Storyboard, new TakeTarget(TakeTargetKind.Location, board.Harbour._id), true);
+        board.First.Characters.Add(new(Guid.NewGuid(), null));
         var plan = NextStepPlan.Of(presentation, Storyboard);
 
         Assert.Equal(NextStepKind.LinkDrawnShots, plan[0].Kind);
-        Assert.Equal([board.Second._id], plan[0].KeyframeIDs);
+        Assert.Equal([board.First._id, board.Second._id], plan[0].KeyframeIDs);
         Assert.Equal(KeyframeRequirementKind.CharacterReferenceImage, plan[1].Action!.Requirement.Kind);
         Assert.Equal(new TakeTarget(TakeTargetKind.CharacterSheet, board.Mira._id), plan[1].Target);
         var scratch = plan.Single(step => step.Kind == NextStepKind.GuideStep);

@@ -44,6 +44,7 @@ public class ReadinessAndTakeTests
         board.First.LocationID = Guid.NewGuid();
         var broken = KeyframeRequirements.Of(Storyboard, board.First).Requirements.Where(requirement => requirement.IsBrokenLink).ToList();
         Assert.Equal([KeyframeRequirements.MissingCharacterName, KeyframeRequirements.MissingLocationName], broken.Select(requirement => requirement.SubjectName));
+        Assert.Equal([KeyframeRequirementKind.CharacterLinked, KeyframeRequirementKind.LocationLinked], broken.Select(requirement => requirement.Kind));
         Assert.All(broken, requirement => Assert.False(requirement.IsMet));
     }
 
@@ -81,6 +82,9 @@ public class ReadinessAndTakeTests
         var generated = KeyframeRequirements.Of(Storyboard, board.First);
         Assert.Equal(ShotSection.WhoAndWhere, ShotSections.DefaultFor(generated));
         Assert.Equal(ShotSection.Clip, ShotSections.Resolve(generated, ShotSection.Clip));
+        var voice = StoryboardBuilder.Row("voice.mp3", FileKindByExtension.Of("voice.mp3")!.Value);
+        board.Second.AssetMediaItemID = voice._id;
+        Assert.False(KeyframeRequirements.Of(Storyboard, board.Second, [voice]).Requirements[0].IsMet);
     }
 
     [Fact]
@@ -177,8 +181,8 @@ public class ReadinessAndTakeTests
     public void Piece_names_and_promised_takes_never_hand_out_a_name_twice()
     {
         var piece = new SeparatePrompt(board.Mira._id, "Mira alone", "", []);
-        var taken = new HashSet<string> { "generated/shots/shot-1a-mira.png" };
-        Assert.Equal("generated/shots/shot-1a-mira-2.png", PieceFileNames.Expected(Storyboard, board.First, piece, taken.Contains));
+        var taken = new HashSet<string> { "generated/shots/shot-1a-mira-piece.png" };
+        Assert.Equal("generated/shots/shot-1a-mira-piece-2.png", PieceFileNames.Expected(Storyboard, board.First, piece, taken.Contains));
 
         var promised = new PromisedTakes();
         string? Choose(Func<string, bool> isTaken) => isTaken("Shot.png") ? null : "Shot.png";

@@ -141,11 +141,13 @@ public class StoryboardEditingTests
         await store.Save(Storyboard);
         var inside = StoryboardBuilder.Row("storyboards/sb-0007/generated/a.png");
         var outside = StoryboardBuilder.Row("Other/b.png");
+        var climbsOut = StoryboardBuilder.Row("Storyboards/SB-0007/../SB-0008 Other/keep-me.png");
         store.Media[inside._id] = inside;
         store.Media[outside._id] = outside;
+        store.Media[climbsOut._id] = climbsOut;
 
-        var request = Request("mediaFiles", Storyboard._id, inside._id, outside._id, Guid.NewGuid());
-        Assert.Equal("Deleted 1 of 3 files.", await new StoryboardDeletions(store, store, store, store).Perform(request));
+        var request = Request("mediaFiles", Storyboard._id, inside._id, outside._id, climbsOut._id, Guid.NewGuid());
+        Assert.Equal("Deleted 1 of 4 files.", await new StoryboardDeletions(store, store, store, store).Perform(request));
         Assert.Equal([inside.RelativePath], store.DeletedFiles);
         await Assert.ThrowsAsync<InvalidOperationException>(() => new StoryboardDeletions(store, store, store).Perform(request));
     }

@@ -27,7 +27,7 @@ public static partial class KeyframeRequirements
                 var sheet = storyboard.CharacterSheets.FirstOrDefault(candidate => candidate._id == link.CharacterSheetID);
                 if (sheet is null)
                 {
-                    broken.Add(Broken(KeyframeRequirementKind.CharacterReferenceImage, link.CharacterSheetID, MissingCharacterName,
+                    broken.Add(Broken(KeyframeRequirementKind.CharacterLinked, link.CharacterSheetID, MissingCharacterName,
                         "The character is gone: link the shot to another character."));
                     continue;
                 }
@@ -43,7 +43,7 @@ public static partial class KeyframeRequirements
         if (keyframe.LocationID is not { } locationID)
             requirements.Add(Card(KeyframeRequirementKind.LocationLinked, keyframe, false, "Say where the shot is set."));
         else if (location is null)
-            broken.Add(Broken(KeyframeRequirementKind.LocationReferenceImage, locationID, MissingLocationName,
+            broken.Add(Broken(KeyframeRequirementKind.LocationLinked, locationID, MissingLocationName,
                 "The location is gone: link the shot to another location."));
         else
         {
@@ -96,7 +96,7 @@ public static partial class KeyframeRequirements
         return row is null || (!row.IsMissing && row.Kind == kind);
     }
 
-    /// <summary>A link to a record the storyboard no longer holds: never met.</summary>
+    /// <summary>A link to a record the storyboard no longer holds: to relink, never met.</summary>
     static KeyframeRequirement Broken(KeyframeRequirementKind kind, Guid deadID, string name, string toMeet)
         => new(kind, deadID, name, false, toMeet, IsBrokenLink: true);
 }

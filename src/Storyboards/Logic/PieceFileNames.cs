@@ -34,7 +34,7 @@ public static class PieceFileNames
 	{
 		// The slug follows the shot stem, so every piece of one shot shares a prefix and differs
 		// only by character, "props" or "empty-room".
-		var stem = TakeFileNames.ShotStem(keyframe) + "-" + PieceSlug(storyboard, piece);
+		var stem = TakeFileNames.ShotStem(keyframe) + "-" + PieceSlug(storyboard, piece) + "-piece";
 		for (var n = 1; n <= MostNamesTried; n++)
 		{
 			// The first try has no number, and later tries add -2, -3 and so on up to -1000, so a

@@ -25,11 +25,13 @@ public static class RelativePath
         return folder.Length == 0 ? Normalize(name) : folder + "/" + Normalize(name);
     }
 
-    /// <summary>Whether the path lies inside the folder, both compared normalised, case ignored.</summary>
+    /// <summary>Whether the path lies inside the folder, both compared normalised, case ignored;
+    /// a path with a ".." segment never does.</summary>
     public static bool IsUnder(string path, string folder)
     {
         var normalFolder = Normalize(folder);
-        return normalFolder.Length > 0
-            && Normalize(path).StartsWith(normalFolder + "/", StringComparison.OrdinalIgnoreCase);
+        var normalPath = Normalize(path);
+        return normalFolder.Length > 0 && !normalPath.Split('/').Contains("..")
+            && normalPath.StartsWith(normalFolder + "/", StringComparison.OrdinalIgnoreCase);
     }
 }
