@@ -87,7 +87,7 @@ public class PresentationTests
 
         var clip = plan.First(step => step.Action?.Requirement.Kind == KeyframeRequirementKind.Clip);
         Assert.Equal(NextStepWords.ClipTimingEstimate, NextStepWords.Of(clip, Storyboard, true).Why);
-        Assert.Equal("Make shot 1a's clip", NextStepWords.Of(clip, Storyboard, false).Title);
+        Assert.Equal(("Clip · Shot 1a · 1 of 6 ready", "Make shot 1a's clip"), (NextStepWords.Of(clip, Storyboard, false).Eyebrow, NextStepWords.Of(clip, Storyboard, false).Title));
         Assert.Equal("Waiting for shot 1a's clip.", NextStepWords.WaitingLine(clip, Storyboard));
         Assert.Null(NextStepWords.ReuseNote(clip, Storyboard));
         Assert.Equal("1, 2 and 3", NextStepWords.JoinShots(["1", "2", "3"]));

@@ -209,6 +209,7 @@ public class StoryboardPromptTests
         board.First.ImageMediaItemID = start._id;
         var fix = FixUpPromptComposer.Compose(Storyboard, new FixUpChange(FixUpKind.OtherFix, null, "warmer\n colours."), start._id, [start]);
         Assert.StartsWith("Edit this image. Change only: warmer colours", fix!.Text);
+        Assert.Null(FixUpPromptComposer.Compose(Storyboard, new FixUpChange(FixUpKind.Relight, null, " \n"), start._id, [start]));
 
         board.Second.MadeFromKeyframeID = board.First._id;
         board.Second.ChangeFromSource = "make it night.\n";

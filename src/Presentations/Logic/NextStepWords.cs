@@ -253,7 +253,7 @@ public static class NextStepWords
         var missYou = requirement.Kind == KeyframeRequirementKind.Clip && isScratchReadOpen
             ? ClipTimingEstimate
             : card?.Why.Trim() is { Length: > 0 } line ? line : requirement.ToMeet;
-        return new NextStepText(shot, action, missYou, why);
+        return new NextStepText(label + " · " + shot, action, missYou, why);
     }
 
     //Whether the card misses no reference image other than the one the step asks for.

@@ -22,8 +22,8 @@ public static class FixUpPromptComposer
     public const string ImageToFixLabel = "The image to fix";
 
     /// <summary>
-    /// Null when a person kind has no resolvable sheet, or when OtherFix or ChangeLighting text is
-    /// blank after whitespace is collapsed.
+    /// Null when a person kind has no resolvable sheet, or when OtherFix, ChangeLighting or Relight
+    /// text is blank after whitespace is collapsed.
     /// </summary>
     public static FixUpPrompt? Compose(
             Storyboard storyboard,
@@ -39,7 +39,7 @@ public static class FixUpPromptComposer
         var instruction = OneLine(change.Text);
         if ((change.Kind is FixUpKind.RedrawPerson or FixUpKind.ChangeExpression) && person is null)
             return null;
-        if ((change.Kind is FixUpKind.OtherFix or FixUpKind.ChangeLighting) && instruction.Length == 0)
+        if ((change.Kind is FixUpKind.OtherFix or FixUpKind.ChangeLighting or FixUpKind.Relight) && instruction.Length == 0)
             return null;
 
         var name = person is null ? "" : PersonName(person.Value.Sheet);
