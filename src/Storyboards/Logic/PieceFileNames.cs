@@ -14,8 +14,8 @@ namespace TELTATRO.VideoProducerContext.Core.Domain.Storyboards.Logic;
 /// goes straight from a finding to the file behind it. The <c>-piece</c> ending
 /// keeps the name out of the reach of the shot's Start image names: a concurrent
 /// Start-image generation proposes those names itself and would otherwise reserve
-/// the very file the piece needs. Everything else \—\ the prompt words, the
-/// reference photographs, the colour rule, the size of the finished page \—\ is kept
+/// the very file the piece needs. Everything else — the prompt words, the
+/// reference photographs, the colour rule, the size of the finished page — is kept
 /// by <c>KeyframeGeneration.Piece</c>; only the name is decided here, one step
 /// earlier, which the piece prompt puts on the page as its saved file.
 /// </remarks>
@@ -25,8 +25,8 @@ public static class PieceFileNames
 
 	/// <summary>
 	/// A name for the piece's file that nothing already takes.
-	/// A second version of the same shot and character \—\ another take of their page
-	/// when the first comes out wrong, as plain word-for-word repetition usually does \—\
+	/// A second version of the same shot and character — another take of their page
+	/// when the first comes out wrong, as plain word-for-word repetition usually does —
 	/// lands on a fresh name rather than on the old file, whose Produce off switch most
 	/// likely already holds.
 	/// </summary>

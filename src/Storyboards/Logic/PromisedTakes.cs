@@ -9,7 +9,7 @@ namespace TELTATRO.VideoProducerContext.Core.Domain.Storyboards.Logic;
 /// existence check sees its file, until the answer comes back and that names is
 /// taken off the list rather than remembered for good. A generation that never
 /// returns leaves its names where they are, which stops a wait reserving them and
-/// trying again \—\ and for any other new generation is what running out of words
+/// trying again — and for any other new generation is what running out of words
 /// before running out of versions is there for.
 ///
 /// One list for all of them: these words share the names the take files have taken,
@@ -75,14 +75,14 @@ public sealed class PromisedTakes
 	/// The other versions of a thing whose first one a draft loop checks for: the most
 	/// drafts it runs, each taking that many takes. Every generation reserves one version
 	/// more than this before waiting, so a running run reserves no name another run is
-	/// still looking at \—\ and so a run too short of versions stops reserving names
+	/// still looking at — and so a run too short of versions stops reserving names
 	/// before it would start taking, and waits instead.
 	/// </summary>
 	public static int FurtherNamesFor(int maxDrafts, int takesPerDraft) => maxDrafts * takesPerDraft - 1;
 
 	/// <summary>
 	/// The take file a send asks to save as, and the ones reserved for further
-	/// versions \—\ all of them, because any of them can end up on disk.
+	/// versions — all of them, because any of them can end up on disk.
 	/// </summary>
 	public static IReadOnlyList<string> StorePathsOf(string binFolder, ImagePromptSend send)
 	{

@@ -26,7 +26,7 @@ public static class PromptFileNames
 	/// <summary>
 	/// The prompt that makes the keyframe's start image. Nothing else attaches to this
 	/// file: the other prompts the writer passed along were never part of the image in
-	/// it \—\ its description holds what is pictured.
+	/// it — its description holds what is pictured.
 	/// </summary>
 	public static string ForKeyframeImage(int sequence) => $"keyframe-{sequence:D2}-image.md";
 

@@ -20,7 +20,7 @@ public static class PromptLines
 
 	/// <summary>
 	/// The lines the extra-paragraph points collected, joined, each with its
-	/// surrounding whitespace trimmed \—\ the paragraph a prompt adds after its own
+	/// surrounding whitespace trimmed — the paragraph a prompt adds after its own
 	/// lines, which are those collector's points too.
 	/// </summary>
 	public static string Extra(IReadOnlyList<string> extraLines) =>

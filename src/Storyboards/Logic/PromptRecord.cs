@@ -4,7 +4,7 @@ namespace TELTATRO.VideoProducerContext.Core.Domain.Storyboards.Logic;
 public sealed record PromptRecord(PromptRecordKind Kind, Guid RecordID, string Name)
 {
 	/// <summary>
-	/// The same record as another \—\ its kind and its ID, not its name, so a rename
+	/// The same record as another — its kind and its ID, not its name, so a rename
 	/// does not count.
 	/// </summary>
 	public bool IsSameRecord(PromptRecord? other) =>

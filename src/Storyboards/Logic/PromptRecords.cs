@@ -7,7 +7,7 @@ public static class PromptRecords
 {
 	/// <summary>
 	/// The record a generation's prompt is written to, the name as publishing puts it
-	/// on the site \—\ or nothing, when the record is gone. A take of a character's
+	/// on the site — or nothing, when the record is gone. A take of a character's
 	/// variant belongs to the character page; a take of a location's view belongs to
 	/// the place page; a take of a prop state belongs to the prop page. Any other
 	/// target is looked up as a keyframe.

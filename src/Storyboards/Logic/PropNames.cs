@@ -11,7 +11,7 @@ namespace TELTATRO.VideoProducerContext.Core.Domain.Storyboards.Logic;
 public static class PropNames
 {
 	/// <summary>
-	/// Why the prop rows would not go to disk, or nothing \—\ the final check that
+	/// Why the prop rows would not go to disk, or nothing — the final check that
 	/// refuses a save, by which time every edit has been made.
 	/// </summary>
 	public static string? Refusal(Storyboard storyboard)

@@ -8,7 +8,7 @@ namespace TELTATRO.VideoProducerContext.Core.Domain.Storyboards.Logic;
 /// carries: each prop's size, in the units of a prop the card prop picker draws, its
 /// look and the one step it points out, and what it must never be.
 ///
-/// A prop is the referenced row itself, its current words \—\ a visible change to a
+/// A prop is the referenced row itself, its current words — a visible change to a
 /// prop or its step moves what the card describes.
 /// </summary>
 public static partial class PropParagraphs
@@ -24,7 +24,7 @@ public static partial class PropParagraphs
 	/// <summary>
 	/// What a shot's reference to a prop says it is, or nothing when the prop row is
 	/// gone (the link carries the name, but the row is the writer's description of
-	/// the thing \—\ without it there is nothing to say).
+	/// the thing — without it there is nothing to say).
 	/// </summary>
 	public static string Paragraph(Storyboard storyboard, KeyframeProp link)
 	{
@@ -53,7 +53,7 @@ public static partial class PropParagraphs
 	}
 
 	/// <summary>
-	/// A prop's appearance \—\ what it is and its size, in whole words with no step
+	/// A prop's appearance — what it is and its size, in whole words with no step
 	/// pointed out.
 	/// </summary>
 	public static string Appearance(Prop prop) =>
