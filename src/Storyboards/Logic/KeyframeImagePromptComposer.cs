@@ -28,7 +28,7 @@ public static class KeyframeImagePromptComposer
 	public const string SheetsBeatSketches = "Faces, hair and clothes come only from the attached character sheets, never from storyboard sketches or earlier images.";
 
 	public static string Compose(
-		TELTATRO.VideoProducerContext.Core.Domain.Storyboards.Model.Storyboard storyboard,
+		Storyboard storyboard,
 		Keyframe keyframe,
 		IReadOnlyList<ReferenceImageName>? referenceImages = null,
 		IReadOnlyList<string>? extraLines = null)
@@ -74,12 +74,12 @@ public static class KeyframeImagePromptComposer
 	/// "Kid: plain white t-shirt, blue jeans, no logos", then the chosen variant's Outfit line, then the
 	/// character's accent sentence, each on its own line.
 	/// </summary>
-	internal static string CharacterParagraph(TELTATRO.VideoProducerContext.Core.Domain.Storyboards.Model.Storyboard storyboard,
-		TELTATRO.VideoProducerContext.Core.Domain.Storyboards.Model.KeyframeCharacter link)
+	internal static string CharacterParagraph(Storyboard storyboard,
+		KeyframeCharacter link)
 	{
 		// Unknown characters (a link to a sheet that no longer exists) contribute an empty paragraph,
 		// which the caller filters out.
-		TELTATRO.VideoProducerContext.Core.Domain.Storyboards.Model.CharacterSheet? sheet = storyboard.CharacterSheets.FirstOrDefault(candidate => candidate._id == link.CharacterSheetID);
+		CharacterSheet? sheet = storyboard.CharacterSheets.FirstOrDefault(candidate => candidate._id == link.CharacterSheetID);
 		// The caller's blank filter drops this empty paragraph.
 		if (sheet is null) return "";
 
@@ -110,7 +110,7 @@ public static class KeyframeImagePromptComposer
 	/// attached reference images, found by its label.
 	/// </summary>
 	private static bool AttachesACharacterSheet(
-		TELTATRO.VideoProducerContext.Core.Domain.Storyboards.Model.Storyboard storyboard,
+		Storyboard storyboard,
 		Keyframe keyframe,
 		IReadOnlyList<ReferenceImageName>? referenceImages) =>
 		!keyframe.NoOneOnScreen
@@ -122,13 +122,13 @@ public static class KeyframeImagePromptComposer
 	/// then the location's backdrop, lighting and mood, then its colour tints. Empty for a keyframe with
 	/// no location.
 	/// </summary>
-	internal static string LocationParagraph(TELTATRO.VideoProducerContext.Core.Domain.Storyboards.Model.Storyboard storyboard,
-		TELTATRO.VideoProducerContext.Core.Domain.Storyboards.Model.Keyframe keyframe)
+	internal static string LocationParagraph(Storyboard storyboard,
+		Keyframe keyframe)
 	{
-		TELTATRO.VideoProducerContext.Core.Domain.Storyboards.Model.Location? locationRecord = KeyframeLocation.LocationOf(storyboard, keyframe);
+		Location? locationRecord = KeyframeLocation.LocationOf(storyboard, keyframe);
 		if (locationRecord is null) return "";
 
-		TELTATRO.VideoProducerContext.Core.Domain.Storyboards.Model.LocationView? view = KeyframeLocation.ViewOf(storyboard, keyframe);
+		LocationView? view = KeyframeLocation.ViewOf(storyboard, keyframe);
 		string name = locationRecord.Name.Trim();
 		string viewName = view?.Name.Trim() ?? "";
 		// Without a location name there is no identity sentence, even when the view has a name. A
@@ -155,7 +155,7 @@ public static class KeyframeImagePromptComposer
 	/// line. Empty when the keyframe's scene is not found.
 	/// </summary>
 	internal static string ScenePicture(
-		TELTATRO.VideoProducerContext.Core.Domain.Storyboards.Model.Storyboard storyboard,
+		Storyboard storyboard,
 		Keyframe keyframe)
 	{
 		Scene? scene = SceneRecords.Find(storyboard, keyframe.SceneNumber);

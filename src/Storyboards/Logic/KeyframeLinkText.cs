@@ -19,7 +19,7 @@ public static class KeyframeLinkText
             fields.Add("characters: " + string.Join(", ", keyframe.Characters.Select(character => CharacterName(storyboard, character))));
         if (keyframe.NoOneOnScreen)
             fields.Add("no one on screen");
-        if (keyframe.LocationID is System.Guid locationID)
+        if (keyframe.LocationID is Guid locationID)
             fields.Add("location: " + (storyboard.Locations
                 .FirstOrDefault(location => location._id == locationID)?.Name.Trim() ?? "(a location that is not on the storyboard)"));
         // A view is reported only when the shot's location is found on the storyboard. A view
@@ -40,7 +40,7 @@ public static class KeyframeLinkText
             .FirstOrDefault(candidate => candidate._id == character.CharacterSheetID);
         if (sheet == null) return "(a character that is not on the storyboard)";
 
-        string? outfit = character.CharacterVariantID is System.Guid variantID
+        string? outfit = character.CharacterVariantID is Guid variantID
             ? sheet.Variants.FirstOrDefault(variant => variant._id == variantID)?.Outfit.Trim()
             : null;
         return string.IsNullOrEmpty(outfit)

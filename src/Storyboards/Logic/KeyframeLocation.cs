@@ -7,7 +7,7 @@ public static class KeyframeLocation
 {
     public static Location? LocationOf(Storyboard storyboard, Keyframe keyframe)
     {
-        if (keyframe.LocationID is not System.Guid locationID) return null;
+        if (keyframe.LocationID is not Guid locationID) return null;
 
         return storyboard.Locations.FirstOrDefault(candidate => candidate._id == locationID);
     }
@@ -18,7 +18,7 @@ public static class KeyframeLocation
     /// </summary>
     public static LocationView? ViewOf(Storyboard storyboard, Keyframe keyframe)
     {
-        if (keyframe.LocationViewID is not System.Guid viewID) return null;
+        if (keyframe.LocationViewID is not Guid viewID) return null;
 
         Location? location = LocationOf(storyboard, keyframe);
         return location?.Views.FirstOrDefault(candidate => candidate._id == viewID);
@@ -27,18 +27,18 @@ public static class KeyframeLocation
     public static void Set(
         Storyboard storyboard,
         Keyframe keyframe,
-        System.Guid? locationID,
-        System.Guid? viewID)
+        Guid? locationID,
+        Guid? viewID)
     {
         // The location is always stored as given. The view is kept only if it belongs to that
         // location, so a view with no location or from another location is dropped.
-        bool viewIsValid = locationID is System.Guid id &&
-                           viewID is System.Guid pickedViewID &&
+        bool viewIsValid = locationID is Guid id &&
+                           viewID is Guid pickedViewID &&
                            storyboard.Locations.Any(location =>
                                location._id == id &&
                                location.Views.Any(view => view._id == pickedViewID));
 
         keyframe.LocationID = locationID;
-        keyframe.LocationViewID = viewIsValid ? viewID : default(System.Guid?);
+        keyframe.LocationViewID = viewIsValid ? viewID : null;
     }
 }

@@ -12,7 +12,7 @@ public static class KeyframeMadeFrom
     /// </summary>
     public static Keyframe? SourceShotOf(Storyboard storyboard, Keyframe keyframe)
     {
-        if (keyframe.MadeFromKeyframeID is not System.Guid sourceID) return null;
+        if (keyframe.MadeFromKeyframeID is not Guid sourceID) return null;
 
         return storyboard.Keyframes.FirstOrDefault(candidate => candidate._id == sourceID);
     }
@@ -23,11 +23,11 @@ public static class KeyframeMadeFrom
     /// </summary>
     public static TakeSource? SourceOf(Storyboard storyboard, Keyframe keyframe)
     {
-        if (keyframe.MadeFromMediaItemID is System.Guid mediaItemID)
+        if (keyframe.MadeFromMediaItemID is Guid mediaItemID)
             return new TakeSource(mediaItemID, mediaItemID, TakeSlot.Start);
 
         Keyframe? shot = SourceShotOf(storyboard, keyframe);
-        if (shot?.ImageMediaItemID is not System.Guid imageID) return null;
+        if (shot?.ImageMediaItemID is not Guid imageID) return null;
 
         return new TakeSource(shot._id, imageID, TakeSlot.Start);
     }
@@ -37,7 +37,7 @@ public static class KeyframeMadeFrom
     /// </summary>
     public static bool FixedImageIsGone(Keyframe keyframe, IEnumerable<MediaItem> rows)
     {
-        if (keyframe.MadeFromMediaItemID is not System.Guid id) return false;
+        if (keyframe.MadeFromMediaItemID is not Guid id) return false;
 
         return ReferenceImageFiles.OnDisk(rows, id) == null;
     }
@@ -63,10 +63,10 @@ public static class KeyframeMadeFrom
         if (string.IsNullOrWhiteSpace(change))
             return "Say what to change.";
         // Exactly one of the two IDs must be set, and an empty media ID is refused.
-        if (source.KeyframeID.HasValue == source.MediaItemID.HasValue || source.MediaItemID == System.Guid.Empty)
+        if (source.KeyframeID.HasValue == source.MediaItemID.HasValue || source.MediaItemID == Guid.Empty)
             return "Pick one source image: another shot or one project image.";
 
-        if (source.KeyframeID is System.Guid sourceID)
+        if (source.KeyframeID is Guid sourceID)
         {
             if (sourceID == keyframe._id)
                 return $"Shot {keyframe.ShotName()} cannot start from itself: pick its own image from the media list instead.";
@@ -98,7 +98,7 @@ public static class KeyframeMadeFrom
 
     private static bool ClosesALoop(Storyboard storyboard, Keyframe keyframe, Keyframe newSource)
     {
-        System.Collections.Generic.HashSet<System.Guid> seen = [];
+        HashSet<Guid> seen = [];
         Keyframe? current = newSource;
         // seen.Add fails on a repeated ID, so a chain that already loops elsewhere ends the walk
         // with false.

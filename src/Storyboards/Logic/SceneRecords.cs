@@ -22,7 +22,7 @@ public static class SceneRecords
   /// </summary>
   /// <param name="storyboard">The storyboard.</param>
   /// <returns>The numbers.</returns>
-  public static System.Collections.Generic.IReadOnlyList<int> Numbers(Storyboard storyboard)
+  public static IReadOnlyList<int> Numbers(Storyboard storyboard)
     => storyboard.Keyframes.Select(keyframe => keyframe.SceneNumber)
       .Concat(storyboard.Scenes.Select(scene => scene.Number))
       .Distinct()

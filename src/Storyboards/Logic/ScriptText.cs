@@ -30,7 +30,7 @@ public static class ScriptText
 
       // Find gives null for a scene number that no record carries, and that null is handed to
       // CueLine as it is.
-      var cue = Logic.MusicPlanText.CueLine(SceneRecords.Find(storyboard, scene.SceneNumber));
+      var cue = MusicPlanText.CueLine(SceneRecords.Find(storyboard, scene.SceneNumber));
       if (cue != null)
         text.Append('\n').Append(cue);
 
@@ -69,7 +69,7 @@ public static class ScriptText
 
     var heading = SceneRecords.Heading(scene);
 
-    return scene.StoryLine == StoryLine.None ? heading : $"{heading} ({Logic.StoryLineNames.For(scene.StoryLine)})";
+    return scene.StoryLine == StoryLine.None ? heading : $"{heading} ({StoryLineNames.For(scene.StoryLine)})";
   }
 
   /// <summary>
@@ -87,7 +87,7 @@ public static class ScriptText
   {
     // The narration line is always there, with a placeholder where nothing was typed, so every
     // block has at least two lines.
-    var lines = new System.Collections.Generic.List<string>
+    var lines = new List<string>
     {
       ShotLine(storyboard, keyframe),
       string.IsNullOrWhiteSpace(keyframe.Narration) ? NoNarration : keyframe.Narration.Trim()
@@ -96,11 +96,11 @@ public static class ScriptText
     if ( !string.IsNullOrWhiteSpace(keyframe.Overlay) )
       lines.Add("Overlay: " + keyframe.Overlay.Trim());
 
-    var captions = Logic.ShotCaptions.Lines(keyframe);
+    var captions = ShotCaptions.Lines(keyframe);
     if ( captions.Count > 0 )
       lines.Add("Captions: " + string.Join(" | ", captions));
 
-    var hit = Logic.MusicPlanText.HitLine(keyframe);
+    var hit = MusicPlanText.HitLine(keyframe);
     if (hit != null)
       lines.Add(hit);
 

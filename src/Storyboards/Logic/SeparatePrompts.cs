@@ -1,7 +1,6 @@
 namespace TELTATRO.VideoProducerContext.Core.Domain.Storyboards.Logic;
 
 using System.Linq;
-using TELTATRO.VideoProducerContext.Core.Domain;
 using TELTATRO.VideoProducerContext.Core.Domain.MediaItems.Model;
 using TELTATRO.VideoProducerContext.Core.Domain.Storyboards.Model;
 
@@ -12,8 +11,8 @@ using TELTATRO.VideoProducerContext.Core.Domain.Storyboards.Model;
 /// <param name="Title">What the prompt is called.</param>
 /// <param name="Text">The whole prompt.</param>
 /// <param name="Attachments">The images that go with it.</param>
-public record SeparatePrompt(System.Guid? CharacterSheetID, string Title, string Text,
-  System.Collections.Generic.IReadOnlyList<PromptAttachment> Attachments)
+public record SeparatePrompt(Guid? CharacterSheetID, string Title, string Text,
+  IReadOnlyList<PromptAttachment> Attachments)
 {
   /// <summary>
   /// Whether this is the picture of the props alone: no character and no room attached.
@@ -54,14 +53,14 @@ public static class SeparatePrompts
   /// <param name="rows">Every row, so that a reference that has gone is not written as a picture that will be asked for.</param>
   /// <param name="extraLines">What goes on the front of every one of them.</param>
   /// <returns>The prompts, one after another.</returns>
-  public static System.Collections.Generic.IReadOnlyList<SeparatePrompt> Of(Storyboard storyboard, Keyframe keyframe,
-    System.Collections.Generic.IEnumerable<MediaItem> rows, System.Collections.Generic.IReadOnlyList<string>? extraLines = null)
+  public static IReadOnlyList<SeparatePrompt> Of(Storyboard storyboard, Keyframe keyframe,
+    IEnumerable<MediaItem> rows, IReadOnlyList<string>? extraLines = null)
   {
     // The rows are read into a list once, as every attachment of every prompt looks through them.
     var list = rows.ToList();
     var extra = PromptLines.Extra(extraLines);
 
-    var prompts = new System.Collections.Generic.List<SeparatePrompt>();
+    var prompts = new List<SeparatePrompt>();
 
     // The room comes first and already carries the props, so the props-alone prompt is made only
     // where the shot has no room.
@@ -97,7 +96,7 @@ public static class SeparatePrompts
   /// or else of their sheet attached.
   /// </summary>
   private static SeparatePrompt Person(Storyboard storyboard, Keyframe keyframe, KeyframeCharacter link,
-    CharacterSheet sheet, System.Collections.Generic.List<MediaItem> rows, string extra)
+    CharacterSheet sheet, List<MediaItem> rows, string extra)
   {
     // A variant ID that matches no variant of the sheet leaves variant null, and the sheet's own
     // picture is attached instead.
@@ -109,7 +108,7 @@ public static class SeparatePrompts
     // Empty parts are left out of the heading: a sheet named Guard with outfit Uniform gives
     // "Guard, Uniform", and with no outfit just "Guard".
     var heading = string.Join(", ", new[] { name, variant?.Outfit.Trim() ?? "" }.Where(part => part.Length > 0));
-    var attachments = new System.Collections.Generic.List<PromptAttachment>
+    var attachments = new List<PromptAttachment>
     {
       PromptAttachment.For(PromptAttachmentKind.Character, sheet._id, heading,
         variant?.MediaItemID ?? sheet.ReferenceMediaItemID, rows)
@@ -125,7 +124,7 @@ public static class SeparatePrompts
 
     // The style paragraph is told whether the style reference is really on disk, not just whether
     // the show has one set.
-    var paragraphs = new System.Collections.Generic.List<string>
+    var paragraphs = new List<string>
     {
       BasePromptStyle.Paragraph(storyboard.BasePrompt,
         attachments.Any(attachment => attachment.Kind == PromptAttachmentKind.StyleReference && attachment.IsOnDisk)),
@@ -160,7 +159,7 @@ public static class SeparatePrompts
   /// The shot's room with nobody in it, with the picture of the room or of its view attached,
   /// and the props that are in it. Nothing where the shot has no location.
   /// </summary>
-  private static SeparatePrompt? EmptyRoom(Storyboard storyboard, Keyframe keyframe, System.Collections.Generic.List<MediaItem> rows, string extra)
+  private static SeparatePrompt? EmptyRoom(Storyboard storyboard, Keyframe keyframe, List<MediaItem> rows, string extra)
   {
     var location = KeyframeLocation.LocationOf(storyboard, keyframe);
     if (location == null)
@@ -172,7 +171,7 @@ public static class SeparatePrompts
     var heading = string.Join(", ", new[] { location.Name.Trim(), view?.Name.Trim() ?? "" }.Where(part => part.Length > 0));
 
     // The picture of the view where there is one, so that the room keeps the shot's angle.
-    var attachments = new System.Collections.Generic.List<PromptAttachment>
+    var attachments = new List<PromptAttachment>
     {
       view == null
         ? PromptAttachment.For(PromptAttachmentKind.Location, location._id, heading, location.ReferenceMediaItemID, rows)
@@ -188,7 +187,7 @@ public static class SeparatePrompts
       attachments.Add(styleReference);
 
     var look = KeyframeLook.Of(storyboard, keyframe);
-    var paragraphs = new System.Collections.Generic.List<string>
+    var paragraphs = new List<string>
     {
       BasePromptStyle.Paragraph(storyboard.BasePrompt,
         attachments.Any(attachment => attachment.Kind == PromptAttachmentKind.StyleReference && attachment.IsOnDisk)),
@@ -220,14 +219,14 @@ public static class SeparatePrompts
   /// <param name="rows">Every row, so that a picture that has gone is not written as one that will be asked for.</param>
   /// <param name="extra">What goes on the front of every prompt.</param>
   /// <returns>The prompt, or nothing where there is no prop on the shot at all.</returns>
-  private static SeparatePrompt? PropsAlone(Storyboard storyboard, Keyframe keyframe, System.Collections.Generic.List<MediaItem> rows, string extra)
+  private static SeparatePrompt? PropsAlone(Storyboard storyboard, Keyframe keyframe, List<MediaItem> rows, string extra)
   {
     var paragraphs = PropParagraphs.Of(storyboard, keyframe);
     // No prop paragraph means no prompt at all.
     if (paragraphs.Count == 0)
       return null;
 
-    var attachments = new System.Collections.Generic.List<PromptAttachment>(KeyframeReferenceImages.PropImagesByProp(storyboard, keyframe)
+    var attachments = new List<PromptAttachment>(KeyframeReferenceImages.PropImagesByProp(storyboard, keyframe)
       .Select(entry => PromptAttachment.For(PromptAttachmentKind.Prop, entry.PropID, entry.Image.Label,
         entry.Image.MediaItemID, rows)));
 
@@ -236,7 +235,7 @@ public static class SeparatePrompts
       attachments.Add(styleReference);
 
     var look = KeyframeLook.Of(storyboard, keyframe);
-    var text = new System.Collections.Generic.List<string>
+    var text = new List<string>
     {
       BasePromptStyle.Paragraph(storyboard.BasePrompt,
         attachments.Any(attachment => attachment.Kind == PromptAttachmentKind.StyleReference && attachment.IsOnDisk)),
@@ -260,8 +259,8 @@ public static class SeparatePrompts
   /// attached image that is on disk behind, the paragraphs that are not empty joined by a
   /// blank line.
   /// </summary>
-  private static string Finished(string extra, System.Collections.Generic.List<string> paragraphs, Storyboard storyboard,
-    System.Collections.Generic.List<PromptAttachment> attachments)
+  private static string Finished(string extra, List<string> paragraphs, Storyboard storyboard,
+    List<PromptAttachment> attachments)
   {
     // Insert changes the caller's list, which each prompt builds fresh. The extra lines always
     // come first, and the filter below drops them where they are blank.
@@ -284,7 +283,7 @@ public static class SeparatePrompts
   /// <summary>
   /// The show's own style reference as an attachment. Nothing when the show has none.
   /// </summary>
-  private static PromptAttachment? StyleReferenceAttachment(Storyboard storyboard, System.Collections.Generic.List<MediaItem> rows)
+  private static PromptAttachment? StyleReferenceAttachment(Storyboard storyboard, List<MediaItem> rows)
     => storyboard.BasePrompt.StyleReferenceMediaItemID is { } id
       ? PromptAttachment.For(PromptAttachmentKind.StyleReference, storyboard._id, "style reference", id, rows)
       : null;

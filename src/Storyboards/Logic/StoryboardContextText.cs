@@ -19,7 +19,7 @@ public static class StoryboardContextText
 
     /// <summary>The agent's prompt: heading, then each parts section in turn.</summary>
     public static string Compose(Storyboard storyboard, bool withCardFiles = false,
-        System.Collections.Generic.IReadOnlyList<string>? extraLines = null)
+        IReadOnlyList<string>? extraLines = null)
     {
         var text = new StringBuilder();
         AppendSection(text, "## Base prompt", BasePromptSection(storyboard, extraLines));
@@ -47,7 +47,7 @@ public static class StoryboardContextText
     }
 
     /// <summary>The whole prompt as one document, with a heading line and a note on the files folders.</summary>
-    public static string Document(Storyboard storyboard, System.Collections.Generic.IReadOnlyList<string>? extraLines = null)
+    public static string Document(Storyboard storyboard, IReadOnlyList<string>? extraLines = null)
     {
         // The title line starts the builder, so every section after it is preceded by a blank
         // pair.
@@ -63,11 +63,11 @@ public static class StoryboardContextText
     /// The composed base prompt, followed by the headroom, automation and animatic lines
     /// when they apply.
     /// </summary>
-    public static string BasePromptSection(Storyboard storyboard, System.Collections.Generic.IReadOnlyList<string>? extraLines = null)
+    public static string BasePromptSection(Storyboard storyboard, IReadOnlyList<string>? extraLines = null)
     {
         var body = BasePromptComposer.Compose(storyboard.BasePrompt, extraLines);
         // The headroom offer travels with the animatic lines below: one modifiers block.
-        var basePromptLines = new System.Collections.Generic.List<string>();
+        var basePromptLines = new List<string>();
         var headroom = storyboard.BasePrompt.HeadroomPercent;
         // The headroom line is added only when some card has positive seconds, since headroom
         // lengthens each clip beyond its card's seconds.
@@ -123,7 +123,7 @@ public static class StoryboardContextText
     /// <summary>Picture-to-video's shot fields (motion, camera, transition) and linked library items, on one line.</summary>
     private static string ShotFields(Storyboard storyboard, Keyframe keyframe, bool withCardFiles)
     {
-        var parts = new System.Collections.Generic.List<string>();
+        var parts = new List<string>();
         if (!string.IsNullOrWhiteSpace(keyframe.Motion)) parts.Add($"motion: {keyframe.Motion.Trim()}");
         if (!string.IsNullOrWhiteSpace(keyframe.CameraMovement)) parts.Add($"camera: {keyframe.CameraMovement.Trim()}");
         if (!string.IsNullOrWhiteSpace(keyframe.Transition)) parts.Add($"transition: {keyframe.Transition.Trim()}");
@@ -131,14 +131,14 @@ public static class StoryboardContextText
         parts.AddRange(KeyframeLookText.Fields(storyboard, keyframe));
         // Without card files, links starts empty. The props field is still added below, so props
         // appear in both forms.
-        var links = withCardFiles ? KeyframeLinkText.Fields(storyboard, keyframe).ToList() : new System.Collections.Generic.List<string>();
+        var links = withCardFiles ? KeyframeLinkText.Fields(storyboard, keyframe).ToList() : new List<string>();
         // Linked props sit after the linked characters, so the conversation names each one's
         // current state right where the action is described.
         var propsField = PropsField(storyboard, keyframe);
         // FindIndex gives -1 when no "characters: " entry is present, so the props field goes
         // first (index 0). This covers the case without card files, where links starts empty. With
         // "characters: " at index 2, props land at index 3.
-        if (propsField is { Length: > 0 }) links.Insert(links.FindIndex(link => link.StartsWith("characters: ", System.StringComparison.Ordinal)) + 1, propsField);
+        if (propsField is { Length: > 0 }) links.Insert(links.FindIndex(link => link.StartsWith("characters: ", StringComparison.Ordinal)) + 1, propsField);
         parts.AddRange(links);
         // The leading space and parentheses join this onto the shot line. A shot with no fields
         // gets nothing added.
@@ -170,13 +170,13 @@ public static class StoryboardContextText
     private static string CharacterSheetLines(Storyboard storyboard)
         => string.Join("\n\n", storyboard.CharacterSheets.Select(sheet =>
         {
-            var lines = new System.Collections.Generic.List<string> { $"### {sheet.Name.Trim()}{ContextIDs.Tag(sheet._id)}" };
+            var lines = new List<string> { $"### {sheet.Name.Trim()}{ContextIDs.Tag(sheet._id)}" };
             if (!string.IsNullOrWhiteSpace(sheet.Description)) lines.Add(sheet.Description.Trim());
             PromptLines.Add(lines, "Look", sheet.Look);
             // Only a costume with an empty id and a blank outfit is skipped. A blank outfit with a
             // real id still gets a line carrying its id.
             lines.AddRange(sheet.Variants
-                .Where(variant => variant._id != System.Guid.Empty || !string.IsNullOrWhiteSpace(variant.Outfit))
+                .Where(variant => variant._id != Guid.Empty || !string.IsNullOrWhiteSpace(variant.Outfit))
                 .Select(variant => VariantLine(variant)));
             return string.Join("\n", lines);
         }));
@@ -184,7 +184,7 @@ public static class StoryboardContextText
     private static string PropLines(Storyboard storyboard)
         => string.Join("\n\n", storyboard.Props.Select(prop =>
         {
-            var lines = new System.Collections.Generic.List<string> { $"### {prop.Name.Trim()}{ContextIDs.Tag(prop._id)}" };
+            var lines = new List<string> { $"### {prop.Name.Trim()}{ContextIDs.Tag(prop._id)}" };
             if (!string.IsNullOrWhiteSpace(prop.Description)) lines.Add(prop.Description.Trim());
             PromptLines.Add(lines, "Look", prop.Look);
             PromptLines.Add(lines, "Size", prop.Size);
@@ -192,7 +192,7 @@ public static class StoryboardContextText
             if (prop.ColourRule != PropColourRule.FollowStoryboard) lines.Add("Colour rule: " + ColourRuleName(prop.ColourRule));
             PromptLines.Add(lines, "Never", prop.Never);
             lines.AddRange(prop.States
-                .Where(state => state._id != System.Guid.Empty || !string.IsNullOrWhiteSpace(state.Name))
+                .Where(state => state._id != Guid.Empty || !string.IsNullOrWhiteSpace(state.Name))
                 .Select(state => $"- State: {state.Name.Trim()}{ContextIDs.Tag(state._id)}"));
             return string.Join("\n", lines);
         }));
@@ -208,13 +208,13 @@ public static class StoryboardContextText
     private static string LocationLines(Storyboard storyboard)
         => string.Join("\n\n", storyboard.Locations.Select(location =>
         {
-            var lines = new System.Collections.Generic.List<string> { $"### {location.Name.Trim()}{ContextIDs.Tag(location._id)}" };
+            var lines = new List<string> { $"### {location.Name.Trim()}{ContextIDs.Tag(location._id)}" };
             if (!string.IsNullOrWhiteSpace(location.BackdropPrompt)) lines.Add(location.BackdropPrompt.Trim());
             if (!string.IsNullOrWhiteSpace(location.Lighting)) lines.Add($"Lighting: {location.Lighting.Trim()}");
             if (!string.IsNullOrWhiteSpace(location.Mood)) lines.Add($"Mood: {location.Mood.Trim()}");
             if (!string.IsNullOrWhiteSpace(location.Notes)) lines.Add($"Notes: {location.Notes.Trim()}");
             lines.AddRange(location.Views
-                .Where(view => view._id != System.Guid.Empty || !string.IsNullOrWhiteSpace(view.Name))
+                .Where(view => view._id != Guid.Empty || !string.IsNullOrWhiteSpace(view.Name))
                 .Select(view => ViewLine(view)));
             return string.Join("\n", lines);
         }));

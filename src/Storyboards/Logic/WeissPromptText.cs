@@ -204,7 +204,7 @@ public static class VideoPromptSound
         if (!asksForMusic)
             return sentence;
 
-        var keep = new System.Text.StringBuilder();
+        var keep = new StringBuilder();
 
         for (int i = 0; i < parts.Length; i += 2)
         {
