@@ -38,7 +38,7 @@ public static class ExpectedTakeFile
         var reserved = NextStepMarks.Find(storyboard, target);
         // Unlike Reserve, the recorded name is returned even when its file already exists.
         if (reserved?.ExpectedFileName is { Length: > 0 } name)
-            return reserved.ExpectedFileName;
+            return name;
 
         var number = NextNumber(target, rows);
         // A null candidate means no name can be formed, and it is returned at once. Once every
@@ -70,13 +70,13 @@ public static class ExpectedTakeFile
         // The reserved name is kept only when its file is free and it equals, case ignored, the
         // name of one of the next MostTakesTried numbers. Otherwise the first free number wins.
         if (reserved?.ExpectedFileName is { Length: > 0 } name
-            && !isTaken(TakeFileNames.StorePath(storyboard, reserved.ExpectedFileName)))
+            && !isTaken(TakeFileNames.StorePath(storyboard, name)))
         {
             for (var offset = 0; offset < MostTakesTried; offset++)
             {
                 var candidate = TakeFileNames.Expected(storyboard, target, first + offset);
-                if (string.Equals(candidate, reserved.ExpectedFileName, StringComparison.OrdinalIgnoreCase))
-                    return new ReservedTake(first + offset, reserved.ExpectedFileName);
+                if (string.Equals(candidate, name, StringComparison.OrdinalIgnoreCase))
+                    return new ReservedTake(first + offset, name);
             }
         }
         for (var offset = 0; offset < MostTakesTried; offset++)

@@ -64,10 +64,9 @@ public static class ImagePromptReferences
     /// </summary>
     public static ReferenceImageName NameOf(ImagePromptReference reference)
     {
-        var full = reference.RelativePath;
         // Only '/' counts as a separator. "refs/face.png" gives "face.png", and a path with no
         // slash is kept whole, because -1 + 1 starts at 0.
         var start = reference.RelativePath.LastIndexOf('/') + 1;
-        return new(full[start..], reference.Label);
+        return new(reference.RelativePath[start..], reference.Label);
     }
 }

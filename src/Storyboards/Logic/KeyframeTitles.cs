@@ -115,13 +115,12 @@ public static class KeyframeTitles
         // Only full stops are stripped, so "Wait..." becomes "Wait", while "Ready?" keeps its
         // question mark.
         var title = sentence.TrimEnd('.', ' ');
-        const int maximumLength = MaximumLength;
-        if (title.Length > maximumLength)
+        if (title.Length > MaximumLength)
         {
             // The search runs backward from index 60, so a space at index 60 gives exactly 60
             // characters. With no space after index 0, the cut falls hard at 60, mid-word.
-            var space = title.LastIndexOf(' ', maximumLength);
-            title = title[..(space > 0 ? space : maximumLength)];
+            var space = title.LastIndexOf(' ', MaximumLength);
+            title = title[..(space > 0 ? space : MaximumLength)];
         }
 
         // This can leave nothing when the sentence was only punctuation, and Derive then moves on

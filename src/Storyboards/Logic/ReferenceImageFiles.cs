@@ -15,11 +15,10 @@ public static class ReferenceImageFiles
 	/// <summary>The file name with no folder.</summary>
 	public static string NameOf(MediaItem row)
 	{
-		var relativePath = row.RelativePath;
 		// LastIndexOf gives -1 with no slash, so the start is 0 and the whole path is kept. For
 		// example, "props/cup.png" gives "cup.png".
 		var slash = row.RelativePath.LastIndexOf('/') + 1;
-		return relativePath[slash..];
+		return row.RelativePath[slash..];
 	}
 
 	/// <summary>The relative path with backslashes, for showing it to a person.</summary>

@@ -12,12 +12,10 @@ public static class SceneGroups
 	{
 		// Scene numbers run ascending, with keyframes in sequence order inside each. Empty input
 		// gives an empty list.
-		var groups = keyframes
+		return keyframes
 			.GroupBy(keyframe => keyframe.SceneNumber)
 			.OrderBy(group => group.Key)
 			.Select(group => new SceneGroup(group.Key, group.OrderBy(keyframe => keyframe.Sequence).ToList()))
 			.ToList();
-
-		return groups;
 	}
 }
