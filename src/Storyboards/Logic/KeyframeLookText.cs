@@ -17,13 +17,13 @@ public static class KeyframeLookText
 
         return new[]
             {
-                ("lighting", look.Lighting),
-                ("mood", look.Mood)
+                (Name: "lighting", Value: look.Lighting),
+                (Name: "mood", Value: look.Mood)
             }
-            .Where(field => field.Item2.Source is LookSource.Location or
+            .Where(field => field.Value.Source is LookSource.Location or
                 LookSource.LocationView or
                 LookSource.Shot)
-            .Select(field => $"{field.Item1}: {OneLine(field.Item2.Text)} (from {SourceName(field.Item2.Source)})")
+            .Select(field => $"{field.Name}: {OneLine(field.Value.Text)} (from {SourceName(field.Value.Source)})")
             .ToList();
     }
 

@@ -43,12 +43,12 @@ public static partial class KeyframeRequirements
     {
         // Only a Generated card goes to the reference checks; every other making, including any
         // added later, is judged as a supplied file.
-        var production = KeyframeMakings.Of(keyframe);
-        var requirements = production == KeyframeMaking.Generated
+        var making = KeyframeMakings.Of(keyframe);
+        var requirements = making == KeyframeMaking.Generated
             ? Generated(storyboard, keyframe, mediaRows)
             : SuppliedFile(keyframe, mediaRows);
 
-        return new KeyframeReadiness(production, requirements);
+        return new KeyframeReadiness(making, requirements);
     }
 
     /// <summary>

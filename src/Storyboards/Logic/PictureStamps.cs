@@ -332,7 +332,7 @@ public static class PictureStamps
     // Only fields the baseline knows and that now read differently count; a field missing from the
     // baseline is not reported.
     private static IEnumerable<PictureDrivingField> Differences(PictureRecord record, PictureBaseline baseline)
-        => record.Fields.Where(field => baseline.Fields.TryGetValue(field.Name, out var fed) && fed != field.Value);
+        => record.Fields.Where(field => baseline.Fields.TryGetValue(field.Name, out var stamped) && stamped != field.Value);
 
     private static Dictionary<string, string> TextOf(PictureRecord record)
         => record.Fields.ToDictionary(field => field.Name, field => field.Value);

@@ -80,11 +80,11 @@ public static class SheetRedrawComposer
         var look = sheet.Look.Trim().TrimEnd('.');
         // Name "Ana" with look "red coat" gives "Ana: red coat". Either part alone is used as it
         // stands. When both are empty the result is empty and the short opening sentence is used.
-        var herself = name.Length == 0 ? look : look.Length == 0 ? name : $"{name}: {look}";
+        var identity = name.Length == 0 ? look : look.Length == 0 ? name : $"{name}: {look}";
         var paragraphs = new List<string>
         {
-            (herself.Length == 0 ? "Redraw the attached character sheet as a new person."
-                : $"Redraw the attached character sheet as a new person: {herself}.")
+            (identity.Length == 0 ? "Redraw the attached character sheet as a new person."
+                : $"Redraw the attached character sheet as a new person: {identity}.")
             + " Keep its three panels, poses, framing, drawing style, line weight, colour level and"
             + " plain gray background exactly; change only the person.",
             // Empty when the sheet already has a look.

@@ -91,7 +91,7 @@ public static class ShotSections
     {
         // A section with no requirements of its kinds counts as met, because All is true on an
         // empty list. DefaultFor therefore passes over it.
-        IEnumerable<KeyframeRequirement> of =
+        IEnumerable<KeyframeRequirement> inSection =
             readiness.Requirements.Where(
                 requirement => KindsOf(section)
                     .Contains(requirement.Kind));
@@ -99,7 +99,7 @@ public static class ShotSections
         // This is the same test FirstMissingIn uses: a section is unmet exactly when
         // FirstMissingIn finds something in it.
         return new ShotSectionState(
-            section, of.All(requirement => requirement.IsMet));
+            section, inSection.All(requirement => requirement.IsMet));
     }
 }
 

@@ -153,10 +153,10 @@ public static partial class StartFromFramePromptComposer
     {
         // A shot source is named by its shot, even when its file could be found.
         if (KeyframeMadeFrom.SourceShotOf(storyboard, keyframe)
-            is { } take)
+            is { } shot)
         {
             return "The image to start from: shot "
-                + take.ShotName();
+                + shot.ShotName();
         }
 
         MediaItem? row = ReferenceImageFiles.OnDisk(

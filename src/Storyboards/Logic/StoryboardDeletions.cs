@@ -123,9 +123,9 @@ public sealed class StoryboardDeletions
         storyboard.CharacterSheets = storyboard.CharacterSheets.Where(sheet => !ids.Contains(sheet._id)).ToList();
         // Runs over the sheets that remain, so no surviving character keeps pointing at a deleted
         // source.
-        foreach (var card in storyboard.CharacterSheets.Where(sheet => sheet.SheetSourceCharacterSheetID is { } source && ids.Contains(source)))
+        foreach (var sheet in storyboard.CharacterSheets.Where(sheet => sheet.SheetSourceCharacterSheetID is { } source && ids.Contains(source)))
         {
-            card.SheetSourceCharacterSheetID = null;
+            sheet.SheetSourceCharacterSheetID = null;
         }
         foreach (var keyframe in storyboard.Keyframes)
         {
@@ -139,11 +139,11 @@ public sealed class StoryboardDeletions
     private static int RemoveOutfits(Storyboard storyboard, HashSet<Guid> ids)
     {
         var removed = 0;
-        foreach (var card in storyboard.CharacterSheets)
+        foreach (var sheet in storyboard.CharacterSheets)
         {
             // Counted before filtering, because the filter leaves no trace of what it dropped.
-            removed += card.Variants.Count(variant => ids.Contains(variant._id));
-            card.Variants = card.Variants.Where(variant => !ids.Contains(variant._id)).ToList();
+            removed += sheet.Variants.Count(variant => ids.Contains(variant._id));
+            sheet.Variants = sheet.Variants.Where(variant => !ids.Contains(variant._id)).ToList();
         }
         foreach (var keyframe in storyboard.Keyframes)
         {

@@ -27,15 +27,15 @@ public static class TakePrompts
     {
         // The rows are read once here, because they are scanned both when building the prompt and
         // when picking earlier takes.
-        var references = rows.ToList();
-        var prompt = Of(storyboard, target, references, extraLines);
+        var mediaRows = rows.ToList();
+        var prompt = Of(storyboard, target, mediaRows, extraLines);
 
         // Only earlier takes aimed at this same target add corrections. A null prompt stays null.
         return prompt is null ? null : prompt with
         {
             Text = TakeLessons.Append(
                 prompt.Text,
-                references.Where(row => row.Take?.Target == target))
+                mediaRows.Where(row => row.Take?.Target == target))
         };
     }
 

@@ -45,7 +45,7 @@ public static class TakeProvenance
         var subject = Subject(storyboard, keyframe, source);
         // A subject that now holds no file also counts as a mismatch, because a null Guid? never
         // equals the recorded Guid, so its note is dropped.
-        if (subject == null || subject.Value.subjectID != source.MediaItemID)
+        if (subject == null || subject.Value.mediaItemID != source.MediaItemID)
         {
             return null;
         }
@@ -59,7 +59,7 @@ public static class TakeProvenance
     /// is checked first, then the character variant, the prop, the prop state, the
     /// location, and finally a shot's start image.
     /// </summary>
-    private static (string label, Guid? subjectID)? Subject(
+    private static (string label, Guid? mediaItemID)? Subject(
         Storyboard storyboard,
         Keyframe keyframe,
         TakeSource source)
@@ -79,7 +79,7 @@ public static class TakeProvenance
         }
 
         // The first kind whose ID matches wins and sets the label.
-        var sheet = storyboard.CharacterSheets.FirstOrDefault(target => target._id == subjectID);
+        var sheet = storyboard.CharacterSheets.FirstOrDefault(candidate => candidate._id == subjectID);
         if (sheet != null)
         {
             return (sheet.Name.Trim(), sheet.ReferenceMediaItemID);
@@ -97,7 +97,7 @@ public static class TakeProvenance
                 variant.MediaItemID);
         }
 
-        var prop = storyboard.Props.FirstOrDefault(target => target._id == subjectID);
+        var prop = storyboard.Props.FirstOrDefault(candidate => candidate._id == subjectID);
         if (prop != null)
         {
             return (prop.Name.Trim(), prop.ReferenceMediaItemID);
@@ -113,7 +113,7 @@ public static class TakeProvenance
                 state.MediaItemID);
         }
 
-        var location = storyboard.Locations.FirstOrDefault(target => target._id == subjectID);
+        var location = storyboard.Locations.FirstOrDefault(candidate => candidate._id == subjectID);
         if (location != null)
         {
             return (location.Name.Trim(), location.ReferenceMediaItemID);
