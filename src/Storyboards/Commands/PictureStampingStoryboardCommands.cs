@@ -7,8 +7,8 @@ namespace TELTATRO.VideoProducerContext.Core.Domain.Storyboards.Commands;
 /// <summary>The <see cref="IStoryboardCommands"/> decorator that keeps each saved card's
 /// picture stamp in step with the card: the stored card is read first so a picture whose
 /// text did not change keeps its stamp rather than being presented for a fresh render.</summary>
-/// <remarks><c>cohesive-handler-responsibilities.md:203-248, 348-431</c>: turning the card's
-/// text into its picture's cache key is the storyboard's responsibility, not its callers'.</remarks>
+/// <remarks>Turning the card's text into its picture's cache key is the storyboard's
+/// responsibility, not its callers'.</remarks>
 public sealed class PictureStampingStoryboardCommands(
     IStoryboardCommands inner,
     IStoryboardQueries stored,
