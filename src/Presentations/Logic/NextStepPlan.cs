@@ -29,12 +29,12 @@ public static class NextStepPlan
 
         // The first six checklist steps are preparation...
         IEnumerable<NextStep> prep = outstanding
-            .Where(static entry => entry.index < 6)
+            .Where(static entry => entry.index < VideoProjectSteps.ScratchReadPosition)
             .Select(static entry => GuideStep(entry.step));
 
         // ...and the ones after them production.
         IEnumerable<NextStep> production = outstanding
-            .Where(static entry => entry.index >= 6)
+            .Where(static entry => entry.index >= VideoProjectSteps.ScratchReadPosition)
             .Select(static entry => GuideStep(entry.step));
 
         // The storyboard's tasks, leaving out characters and locations to link (LinkDrawnShots gathers

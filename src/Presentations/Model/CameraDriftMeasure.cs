@@ -2,7 +2,7 @@ namespace TELTATRO.VideoProducerContext.Core.Domain.Presentations.Model;
 
 /// <summary>The drift measure asked of a finished take - answered with what it held as well as
 /// whether it was over the line, so a player can judge a take against the rule without being
-/// told how the system measured it (<c>constitution.md</c>:213-221; <c>cohesive-handler-responsibilities.md</c>:214-221).</summary>
+/// told how the system measured it.</summary>
 public sealed record CameraDriftMeasure(
     double Value,
     double MaxOffsetPct,
