@@ -131,12 +131,12 @@ public static class NextStepWords
         // 3 · 5 steps".
         var label = $"Guide step {index + 1} · {steps.Length} steps";
         var heading = step.Title;
-        var prompt = step.Purpose;
+        var why = step.Purpose;
         // Looks only at open steps after this one. An open step earlier in the list is never named
         // as "Then".
         var nextStep = steps.Skip(index + 1).FirstOrDefault(other => !other.IsDone);
-        var missYou = nextStep is not null ? "Then: " + nextStep.Title + "." : "This is the last open step.";
-        return new NextStepText(label, heading, prompt, missYou);
+        var unlocks = nextStep is not null ? "Then: " + nextStep.Title + "." : "This is the last open step.";
+        return new NextStepText(label, heading, why, unlocks);
     }
 
     private static NextStepText Guide(PresentationStep step, Presentation presentation)
@@ -158,7 +158,7 @@ public static class NextStepWords
         var count = step.KeyframeIDs.Count;
         var shots = count == 1 ? "Say who and where in the drawn shot" : $"Say who and where in the {count} drawn shots";
         return new NextStepText(
-            $"Drawn shots",
+            "Drawn shots",
             shots,
             "Nothing links these shots to their characters and places yet, so the order of the steps after this one is a guess.",
             "Every character and place then shows how many shots it holds up.");
@@ -172,7 +172,6 @@ public static class NextStepWords
         // Keyframe IDs that no longer resolve are dropped, so counts cover only existing cards.
         var cards = step.KeyframeIDs.Select(id => storyboard.Keyframes.FirstOrDefault(card => card._id == id))
             .Where(card => card is not null)
-            .Select(card => card)
             .ToList();
 
         //Reference images speak of every shot that uses them; everything else is about one card.
@@ -190,29 +189,29 @@ public static class NextStepWords
         var requirement = step.Action!.Requirement;
         // Locations and location views share the location label. Only characters get the
         // "Characters come before places" reason.
-        var startPart = requirement.Kind is KeyframeRequirementKind.LocationViewReferenceImage
+        var isLocation = requirement.Kind is KeyframeRequirementKind.LocationViewReferenceImage
             or KeyframeRequirementKind.LocationReferenceImage;
         var subject = SubjectName(storyboard, step);
         var action = "Make " + TitleSubject(storyboard, step, subject) + " reference image";
 
         var shots = JoinShots(cards.Select(card => card.ShotName()));
         var shotsWord = cards.Count == 1 ? "shot" : "shots";
-        var label = startPart ? "Reference image · Location" :
+        var label = isLocation ? "Reference image · Location" :
             step.Target?.Kind == TakeTargetKind.CharacterVariant ? "Reference image · Outfit" : "Reference image · Character";
-        var why = startPart
+        var why = isLocation
             ? $"{subject} is in {shotsWord} {shots}."
             : $"{subject} is in {shotsWord} {shots}. Characters come before places.";
 
         // These are the cards for which this reference is the last missing one. When there are
         // none, the line repeats how many shots use the subject.
         var alreadyReady = cards.Where(card => OnlyMissingReference(storyboard, card, requirement)).ToList();
-        var fine = alreadyReady.Count > 0
+        var unlocks = alreadyReady.Count > 0
             ? alreadyReady.Count == 1
                 ? "Shot " + alreadyReady[0].ShotName() + " has every reference it needs."
                 : "Shots " + JoinShots(alreadyReady.Select(card => card.ShotName())) + " have every reference they need."
             : $"{subject} is ready in {cards.Count} {shotsWord}: {shots}.";
 
-        return new NextStepText(label, action, why, fine);
+        return new NextStepText(label, action, why, unlocks);
     }
 
     //Not a reference image. One card's entry: an image prompt, a finished image, a video prompt, a file.
@@ -241,7 +240,7 @@ public static class NextStepWords
 
         // Exactly one unmet requirement left means this step completes the shot.
         var isLast = readiness is not null && readiness.Requirements.Count(other => !other.IsMet) == 1;
-        var why = isLast ? "Finishes shot " + subject + "." : requirement.Kind switch
+        var unlocks = isLast ? "Finishes shot " + subject + "." : requirement.Kind switch
         {
             KeyframeRequirementKind.StartImagePrompt => "Unlocks shot " + subject + "'s start image.",
             KeyframeRequirementKind.VideoPrompt or KeyframeRequirementKind.Clip
@@ -250,10 +249,10 @@ public static class NextStepWords
         };
 
         //A clip's seconds are only an estimate while the scratch timing read is open.
-        var missYou = requirement.Kind == KeyframeRequirementKind.Clip && isScratchReadOpen
+        var why = requirement.Kind == KeyframeRequirementKind.Clip && isScratchReadOpen
             ? ClipTimingEstimate
             : card?.Why.Trim() is { Length: > 0 } line ? line : requirement.ToMeet;
-        return new NextStepText(label + " · " + shot, action, missYou, why);
+        return new NextStepText(label + " · " + shot, action, why, unlocks);
     }
 
     //Whether the card misses no reference image other than the one the step asks for.

@@ -61,7 +61,7 @@ public static class PresentationContextText
             lines.Add("Due date: " + dueDate.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture));
         // A zero or negative target length writes no line.
         if (presentation.TargetSeconds is double seconds && seconds > 0)
-            lines.Add("Target length: " + RunningTime.Format(presentation.TargetSeconds.Value));
+            lines.Add("Target length: " + RunningTime.Format(seconds));
         if (!String.IsNullOrWhiteSpace(presentation.Hook))
             lines.Add("Hook: " + presentation.Hook.Trim());
         // Status is always written, and an unnamed status throws.

@@ -84,8 +84,8 @@ public static class PresentationQuickPrompts
             return null;
         // Blank parts are dropped. Sheet "Pilot" with outfit "Flight suit" reads "the character
         // sheet for Pilot, Flight suit"; both blank reads "the character sheet".
-        var outfit = String.Join(", ", new[] { sheet.Name.Trim(), variant?.Outfit.Trim() ?? "" }.Where(part => part.Length > 0));
-        return (outfit.Length == 0 ? "the character sheet" : "the character sheet for " + outfit) + " " + ReferenceImageFiles.FileForPeople(file);
+        var name = String.Join(", ", new[] { sheet.Name.Trim(), variant?.Outfit.Trim() ?? "" }.Where(part => part.Length > 0));
+        return (name.Length == 0 ? "the character sheet" : "the character sheet for " + name) + " " + ReferenceImageFiles.FileForPeople(file);
     }
 
     public const string NextStep = "What is the next step, and is its done-when true yet?";
