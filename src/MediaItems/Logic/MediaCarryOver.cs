@@ -1,5 +1,3 @@
-// Pattern: Immutable Value Object
-//
 // What a fresh media file inherits from the one it replaces.
 
 using TELTATRO.VideoProducerContext.Core.Domain.MediaItems.Model;

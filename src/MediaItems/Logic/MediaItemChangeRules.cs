@@ -1,5 +1,3 @@
-// Pattern: Pure Logic
-//
 // The rules a caller's change to a media item's row must keep.
 
 using System.IO;

@@ -1,5 +1,3 @@
-// Pattern: Pure Logic
-//
 // Which storyboard fields point at a media item. A key is not a structural
 // reference, so nothing in the database knows this.
 

@@ -51,12 +51,12 @@ public static class ReviewPackets
         return new ReviewPacket(
             kind,
             subject.RelativePath,
-            new[] { before, after }.OfType<Keyframe>().Select(card => PathOf(media, card?.ImageMediaItemID)).OfType<string>().ToList(),
+            new[] { before, after }.OfType<Keyframe>().Select(card => PathOf(media, card.ImageMediaItemID)).OfType<string>().ToList(),
             References(storyboard, keyframe, media),
             storyboard.BasePrompt.Style.Trim(),
             ColourRules.LineFor(storyboard),
             IsLockedOff(storyboard, keyframe),
-            (ClipMeasures?)null);
+            null);
     }
 
     /// <summary>Locked off according to the keyframe's camera line, falling back to the film's own when it holds none.</summary>

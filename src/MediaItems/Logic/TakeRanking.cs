@@ -24,7 +24,7 @@ namespace TELTATRO.VideoProducerContext.Core.Domain.MediaItems.Logic;
 /// </para>
 /// <para>
 /// A take that has not been reviewed <b>cannot</b> be ranked — there is
-/// nothing to rank it by — and {@link KeyOf} refuses it rather than guessing.
+/// nothing to rank it by — and <see cref="KeyOf"/> refuses it rather than guessing.
 /// </para>
 /// </remarks>
 public static class TakeRanking

@@ -6,15 +6,15 @@ namespace TELTATRO.VideoProducerContext.Core.Domain.MediaItems.Logic;
 
 /// <summary>
 /// Reads the answer the reviewer service sent back into a
-/// {@link TakeReview}.
+/// <see cref="TakeReview"/>.
 /// </summary>
 /// <remarks>
 /// <para>
 /// This is the review's most exposed surface: it reads text from another
 /// machine and turns it into a verdict on a take. So it does only five
-/// things with that text — strips a {@code ```} fence, parses it as JSON,
+/// things with that text — strips a <c>```</c> fence, parses it as JSON,
 /// checks that the parts it found are the parts it asked for, keeps at most
-/// {@link MaxFindings} findings of at most {@link MaxFindingTextLength}
+/// <see cref="MaxFindings"/> findings of at most <see cref="MaxFindingTextLength"/>
 /// characters each, and refuses an answer whose verdict its own findings do
 /// not imply.
 /// </para>
@@ -301,7 +301,7 @@ public static class TakeReviewParser
     // ------------------------------------------------------------------
 
     /// <summary>
-    /// Strips a surrounding {@code ```} fence, with or without a language
+    /// Strips a surrounding <c>```</c> fence, with or without a language
     /// name, and the whitespace around it.
     /// </summary>
     private static string Unfenced(string reply)

@@ -4,7 +4,7 @@ using TELTATRO.VideoProducerContext.Core.Domain.Presentations.Model;
 namespace TELTATRO.VideoProducerContext.Core.Domain.MediaItems.Logic;
 
 /// <summary>
-/// The rules that turn what the review engines found into a {@link TakeReview}
+/// The rules that turn what the review engines found into a <see cref="TakeReview"/>
 /// the director can act on.
 /// </summary>
 /// <remarks>
@@ -76,7 +76,7 @@ public static class TakeReviewRules
     }
 
     /// <summary>
-    /// Dismisses one finding, by where it stands in {@link TakeReview#findings()}.
+    /// Dismisses one finding, by where it stands in <see cref="TakeReview.Findings"/>.
     /// Every other finding and the measures are kept as they are.
     /// </summary>
     public static TakeReview Dismiss(TakeReview review, int findingIndex, DateTimeOffset at)

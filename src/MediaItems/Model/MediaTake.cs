@@ -45,7 +45,7 @@ public record MediaTake(
     /// <summary>When this take's clip finished, in UTC; empty where that is not
     /// known.</summary>
     [PlanFileMeaning("when you finished the clip, ISO-8601 UTC; without it a draft is rendered again in full rather than upgraded")]
-    public System.DateTimeOffset? MadeAt { get; init; }
+    public DateTimeOffset? MadeAt { get; init; }
 
     /// <summary>What the review found about this take. Empty when this take has not
     /// been reviewed.</summary>

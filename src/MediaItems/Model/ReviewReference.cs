@@ -1,5 +1,3 @@
-// Pattern: Immutable Value Object
-//
 // A full identifier for something under review: a take, or one reference in
 // a reference-image set.
 

@@ -1,5 +1,3 @@
-// Pattern: Immutable Value Object
-//
 // The style a reference image was rendered under.
 
 namespace TELTATRO.VideoProducerContext.Core.Domain.MediaItems.Model;

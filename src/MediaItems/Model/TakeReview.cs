@@ -1,5 +1,3 @@
-// Pattern: Immutable Value Object
-//
 // One model's opinion of a take.
 
 using TELTATRO.VideoProducerContext.Core.Domain.Presentations.Model;
