@@ -3,8 +3,7 @@ using TELTATRO.Data.Core;
 namespace TELTATRO.VideoProducerContext.Core.Domain.Shared.Model;
 
 /// <summary>What the studio keeps about a project or a storyboard beyond the stored record
-/// itself - a number a player can refer to, when it was made and changed, and by whom
-/// (<c>Database.md:626-643</c>).</summary>
+/// itself - a number a player can refer to, when it was made and changed, and by whom.</summary>
 public abstract class AuditedEntity : PersistableEntity
 {
     /// <summary>A record's sequence number, which a player refers to instead of reading its

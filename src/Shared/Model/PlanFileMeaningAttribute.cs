@@ -1,7 +1,7 @@
 namespace TELTATRO.VideoProducerContext.Core.Domain.Shared.Model;
 
-/// <summary>States what a property in an upward wire contract means
-/// (<c>spec-review.md:589-591</c>), beside the property it explains.</summary>
+/// <summary>States what a property in an upward wire contract means, beside the property it
+/// explains.</summary>
 [AttributeUsage(AttributeTargets.Property)]
 public sealed class PlanFileMeaningAttribute(string meaning) : Attribute
 {

@@ -1,7 +1,7 @@
 namespace TELTATRO.VideoProducerContext.Core.Domain.Shared.Model;
 
 /// <summary>Marks a record member the app manages itself - in <c>Number</c>,
-/// <c>DateCreated</c>, <c>DateUpdated</c>, <c>CreatedBy</c> and <c>UpdatedBy</c>
-/// (<c>Database.md:626-643</c>) - so nothing assumes it ever comes back from the caller.</summary>
-[System.AttributeUsage(System.AttributeTargets.Property)]
-public sealed class SetByAppAttribute : System.Attribute { }
+/// <c>DateCreated</c>, <c>DateUpdated</c>, <c>CreatedBy</c> and <c>UpdatedBy</c> - so nothing
+/// assumes it ever comes back from the caller.</summary>
+[AttributeUsage(AttributeTargets.Property)]
+public sealed class SetByAppAttribute : Attribute { }
