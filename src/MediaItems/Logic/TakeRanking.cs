@@ -10,7 +10,7 @@ namespace TELTATRO.VideoProducerContext.Core.Domain.MediaItems.Logic;
 /// </summary>
 /// <remarks>
 /// <para>
-/// The order follows the spec, so the best take goes to the top:
+/// The best take goes to the top, in this order:
 /// </para>
 /// <list type="number">
 /// <item><description>no major finding,</description></item>
